@@ -1,0 +1,346 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Security.Permissions;
+using System.Security;
+
+internal partial class Module1
+{
+    /// <summary>
+    /// Adds nPixels 4-byte pixels to the colour hash table. An exact repeat of a stored pixel only
+    /// raises its count at +88. A new pixel gets a 104-byte entry at the head of its bucket. Raw
+    /// bytes are stored, so pixels that differ only in masked-off bits still get separate entries.
+    /// </summary>
+    internal static unsafe void exq_feed(_exq_data* pExq, byte* pData, int nPixels)
+    {
+        byte* data = (byte*)pExq;
+        // The field at 286724 is the number of high bits kept: 5 gives (byte)(0xFF00 >> 5) = 0xF8,
+        // and 8 gives 0xFF.
+        byte mask = (byte)(65280 >> *(int*)(data + 286724));
+        for (int n = nPixels; n > 0; n--)
+        {
+            byte alpha = *pData;
+            byte blue = *(pData + 1);
+            byte green = *(pData + 2);
+            byte red = *(pData + 3);
+            pData = pData + 4;
+            // Packs the bytes as byte3<<24 | byte2<<16 | byte1<<8 | byte0, the same packing
+            // exq_find_histogram uses.
+            uint hashKey = ffc(((uint)((red << 8 | green) << 8 | blue) << 8 | alpha));
+            byte** bucket = (byte**)pExq + hashKey;
+            byte* histogram = *bucket;
+            while (histogram != null && !(histogram[32] == alpha && histogram[33] == blue && histogram[34] == green && histogram[35] == red))
+            {
+                histogram = *(byte**)(histogram + 96);
+            }
+            if (histogram != null)
+            {
+                *(int*)(histogram + 88) = *(int*)(histogram + 88) + 1;
+                continue;
+            }
+            histogram = (byte*)malloc(104);
+            *(byte**)(histogram + 96) = *bucket;
+            *bucket = histogram;
+            histogram[32] = alpha;
+            histogram[33] = blue;
+            histogram[34] = green;
+            histogram[35] = red;
+            // The first three channels are masked and scaled by 1, 1.2 and 0.8, and
+            // exq_get_palette divides these factors back out. The fourth channel is never masked.
+            double r = (byte)(alpha & mask) / 255.0;
+            *(double*)histogram = r;
+            double g = (byte)(blue & mask) / 255.0 * 1.2000000476837158;
+            *(double*)(histogram + 8) = g;
+            double b = (byte)(green & mask) / 255.0 * 0.800000011920929;
+            *(double*)(histogram + 16) = b;
+            double a = red / 255.0;
+            *(double*)(histogram + 24) = a;
+            // With this flag set, the first three channels are multiplied by the fourth, so a
+            // pixel whose fourth byte is 0 adds 0 to them.
+            if (*(int*)(data + 286732) != 0)
+            {
+                *(double*)histogram = a * r;
+                *(double*)(histogram + 8) = a * g;
+                *(double*)(histogram + 16) = a * b;
+            }
+            *(int*)(histogram + 88) = 1;
+            *(int*)(histogram + 36) = -1;
+            *(double*)(histogram + 64) = -1.0;
+            *(double*)(histogram + 56) = -1.0;
+            *(double*)(histogram + 48) = -1.0;
+            *(double*)(histogram + 40) = -1.0;
+            *(int*)(histogram + 84) = -1;
+            *(int*)(histogram + 80) = -1;
+            *(int*)(histogram + 76) = -1;
+            *(int*)(histogram + 72) = -1;
+        }
+    }
+
+    internal static unsafe void exq_quantize(_exq_data* pExq, int nColors)
+    {
+        exq_quantize_ex(pExq, nColors, 0);
+    }
+
+    internal static unsafe void exq_quantize_hq(_exq_data* pExq, int nColors)
+    {
+        exq_quantize_ex(pExq, nColors, 1);
+    }
+
+    /// <summary>
+    /// Adds palette entries one at a time by splitting a node until there are nColors. It never
+    /// removes entries. It always clears the refined flag, so the next exq_get_palette runs four
+    /// refinement passes.
+    /// </summary>
+    internal static unsafe void exq_quantize_ex(_exq_data* pExq, int nColors, int hq)
+    {
+        // The node table holds 256 slots of 96 bytes, from 262144 up to 286720, where the counters
+        // begin.
+        if (nColors > 256)
+        {
+            nColors = 256;
+        }
+        byte* data = (byte*)pExq;
+        byte** hists = (byte**)pExq;
+        // On the first call, every histogram entry is chained into node 0's list, which then holds
+        // all colours.
+        if (*(int*)(data + 286720) == 0)
+        {
+            byte** rootHists = (byte**)(data + 262228);
+            *rootHists = null;
+            for (int m = 0; m < 65536; m++)
+            {
+                for (byte* histogram3 = hists[m]; histogram3 != null; histogram3 = *(byte**)(histogram3 + 96))
+                {
+                    *(byte**)(histogram3 + 92) = *rootHists;
+                    *rootHists = histogram3;
+                }
+            }
+            exq_sum_node((_exq_node*)(data + 262144));
+            *(int*)(data + 286720) = 1;
+        }
+        for (int num3 = *(int*)(data + 286720); num3 < nColors; num3++)
+        {
+            byte** pNext = (byte**)(data + num3 * 96 + 262228);
+            double num4 = 0.0;
+            int num5 = 0;
+            // Picks the node with the largest value at +64. Because of >=, a tie goes to the later
+            // index.
+            for (int k = 0; k < num3; k++)
+            {
+                double value = *(double*)(data + k * 96 + 262208);
+                if (value >= num4)
+                {
+                    num4 = value;
+                    num5 = k;
+                }
+            }
+            byte* ptr2 = data + num5 * 96;
+            byte* histogram1 = *(byte**)(ptr2 + 262228);
+            byte* split = *(byte**)(ptr2 + 262232);
+            *(byte**)(ptr2 + 262228) = null;
+            *pNext = null;
+            // Entries before the node's split pointer move to the new node and the rest go back to
+            // the split node. Both lists come out reversed, and the sums are then recomputed.
+            while (histogram1 != null && histogram1 != split)
+            {
+                byte* histogram2 = *(byte**)(histogram1 + 92);
+                *(byte**)(histogram1 + 92) = *pNext;
+                *pNext = histogram1;
+                histogram1 = histogram2;
+            }
+            while (histogram1 != null)
+            {
+                byte* histogram4 = *(byte**)(histogram1 + 92);
+                *(byte**)(histogram1 + 92) = *(byte**)(ptr2 + 262228);
+                *(byte**)(ptr2 + 262228) = histogram1;
+                histogram1 = histogram4;
+            }
+            exq_sum_node((_exq_node*)(ptr2 + 262144));
+            // pNext lies at +84 within its node, so this is the new node's start.
+            exq_sum_node((_exq_node*)((byte*)pNext - 84));
+            *(int*)(data + 286720) = num3 + 1;
+            // The high-quality mode runs one refinement pass after every split.
+            if (hq != 0)
+            {
+                exq_optimize_palette(pExq, 1);
+            }
+        }
+        *(int*)(data + 286728) = 0;
+    }
+
+    /// <summary>
+    /// Returns sqrt(total error / total count) * 256. With no counted pixels this is 0/0, which
+    /// gives NaN.
+    /// </summary>
+    internal static unsafe double exq_get_mean_error(_exq_data* pExq)
+    {
+        byte* data = (byte*)pExq;
+        int numColors = *(int*)(data + 286720);
+        double num = 0.0;
+        int count = 0;
+        for (int k = 0; k < numColors; k++)
+        {
+            byte* node = data + 262144 + k * 96;
+            num = num + *(double*)(node + 72);
+            count = count + *(int*)(node + 80);
+        }
+        return Math.Sqrt(num / (double)count) * 256.0;
+    }
+
+    /// <summary>
+    /// Can change the palette: unless it was refined or set since the last quantize, four
+    /// refinement passes run first. nColors is capped at the current palette size.
+    /// </summary>
+    internal static unsafe void exq_get_palette(_exq_data* pExq, byte* pPal, int nColors)
+    {
+        byte* data = (byte*)pExq;
+        byte mask = (byte)(65280 >> *(int*)(data + 286724));
+        int m = *(int*)(data + 286720);
+        if (nColors > m)
+        {
+            nColors = m;
+        }
+        if (*(int*)(data + 286728) == 0)
+        {
+            exq_optimize_palette(pExq, 4);
+        }
+        byte* ptr2 = pPal;
+        byte* ptr3 = data + 262176;
+        for (int n2 = 0; n2 < nColors; n2++)
+        {
+            double r = *(double*)ptr3;
+            double g = *(double*)(ptr3 + 8);
+            double b = *(double*)(ptr3 + 16);
+            double a = *(double*)(ptr3 + 24);
+            // Undoes the premultiplication. An entry whose weight is 0 stays as stored.
+            if (*(int*)(data + 286732) == 1 && a != 0.0)
+            {
+                r = r / a;
+                g = g / a;
+                b = b / a;
+            }
+            // Scaling by 255.9 and truncating maps 1.0 to 255.
+            ptr2[0] = (byte)((uint)(r * 255.89999389648438) & 255u);
+            ptr2[1] = (byte)((uint)(g / 1.2000000476837158 * 255.89999389648438) & 255u);
+            ptr2[2] = (byte)((uint)(b / 0.800000011920929 * 255.89999389648438) & 255u);
+            ptr2[3] = (byte)((uint)(a * 255.89999389648438) & 255u);
+            // half is half a bucket width, so adding it before masking rounds to the nearest kept
+            // value: with 5 bits kept, half is 4 and 13 becomes 16. The fourth byte is not
+            // rounded.
+            int half = (1 << (8 - *(int*)(data + 286724))) / 2;
+            ptr2[0] = (byte)((half + ptr2[0]) & mask);
+            ptr2[1] = (byte)((half + ptr2[1]) & mask);
+            ptr2[2] = (byte)((half + ptr2[2]) & mask);
+            ptr2 = ptr2 + 4;
+            ptr3 = ptr3 + 96;
+        }
+    }
+
+    /// <summary>
+    /// Overwrites the palette size and colours and marks them refined, so exq_get_palette will not
+    /// refine them. The node lists and sums are left as they were.
+    /// </summary>
+    internal static unsafe void exq_set_palette(_exq_data* pExq, byte* pPal, int nColors)
+    {
+        byte* data = (byte*)pExq;
+        *(int*)(data + 286720) = nColors;
+        byte* ptr = data + 262176;
+        for (int net = nColors; net > 0; net--)
+        {
+            *(double*)ptr = *pPal / 255.89999389648438;
+            *(double*)(ptr + 8) = *(pPal + 1) * 1.2000000476837158 / 255.89999389648438;
+            *(double*)(ptr + 16) = *(pPal + 2) * 0.800000011920929 / 255.89999389648438;
+            *(double*)(ptr + 24) = *(pPal + 3) / 255.89999389648438;
+            pPal = pPal + 4;
+            ptr = ptr + 96;
+        }
+        *(int*)(data + 286728) = 1;
+    }
+
+    /// <summary>
+    /// Each pass assigns every histogram entry to its nearest palette entry, then recomputes each
+    /// node from its new group.
+    /// </summary>
+    internal static unsafe void exq_optimize_palette(_exq_data* pExq, int iter)
+    {
+        byte* data = (byte*)pExq;
+        byte** hists = (byte**)pExq;
+        *(int*)(data + 286728) = 1;
+        for (int num7 = iter; num7 > 0; num7--)
+        {
+            for (int num = 0; num < *(int*)(data + 286720); num++)
+            {
+                *(byte**)(data + num * 96 + 262228) = null;
+            }
+            for (int num2 = 0; num2 < 65536; num2++)
+            {
+                for (byte* histogram = hists[num2]; histogram != null; histogram = *(byte**)(histogram + 96))
+                {
+                    int num3 = exq_find_nearest_color(pExq, (_exq_color*)histogram);
+                    byte** ptr2 = (byte**)(data + num3 * 96 + 262228);
+                    *(byte**)(histogram + 92) = *ptr2;
+                    *ptr2 = histogram;
+                }
+            }
+            for (int num4 = 0; num4 < *(int*)(data + 286720); num4++)
+            {
+                exq_sum_node((_exq_node*)(data + num4 * 96 + 262144));
+            }
+        }
+    }
+
+    internal static unsafe void exq_map_image_ordered(_exq_data* pExq, int width, int height, byte* pIn, byte* pOut)
+    {
+        exq_map_image_dither(pExq, width, height, pIn, pOut, 1);
+    }
+
+    internal static unsafe void exq_map_image_random(_exq_data* pExq, int nPixels, byte* pIn, byte* pOut)
+    {
+        // Treats the input as a single row of nPixels.
+        exq_map_image_dither(pExq, nPixels, 1, pIn, pOut, 0);
+    }
+
+    /// <summary>
+    /// Returns the entry whose four bytes match pCol exactly, or null.
+    /// </summary>
+    internal static unsafe _exq_histogram* exq_find_histogram(_exq_data* pExq, byte* pCol)
+    {
+        int num = *pCol;
+        int num2 = *(pCol + 1);
+        int num3 = *(pCol + 2);
+        int num4 = *(pCol + 3);
+
+        uint dw = (uint)(((num4 << 8 | num3) << 8 | num2) << 8 | num);
+        uint dw2 = dw - (dw << 19 | dw >> 13);
+        uint dw3 = dw2 - (dw2 << 19 | dw2 >> 13);
+        uint dw4 = dw3 - (dw3 << 19 | dw3 >> 13);
+        uint dw5 = dw4 - (dw4 << 19 | dw4 >> 13);
+
+        byte* histogram = ((byte**)pExq)[(dw5 - (dw5 >> 13 | dw5 << 19)) & 65535u];
+        while (histogram != null && (histogram[32] != num || histogram[33] != num2 || histogram[34] != num3 || histogram[35] != num4))
+        {
+            histogram = *(byte**)(histogram + 96);
+        }
+        return (_exq_histogram*)histogram;
+    }
+
+    internal static unsafe double exq_sort_by_r(_exq_histogram* pHist)
+    {
+        return *(double*)pHist;
+    }
+
+    internal static unsafe double exq_sort_by_g(_exq_histogram* pHist)
+    {
+        return *(double*)((byte*)pHist + 8);
+    }
+
+    internal static unsafe double exq_sort_by_b(_exq_histogram* pHist)
+    {
+        return *(double*)((byte*)pHist + 16);
+    }
+
+    internal static unsafe double exq_sort_by_a(_exq_histogram* pHist)
+    {
+        return *(double*)((byte*)pHist + 24);
+    }
+}
