@@ -4,6 +4,7 @@ using System.Runtime.ConstrainedExecution;
 using System.Security.Permissions;
 using System.Security;
 
+namespace Converter;
 internal partial class Module1
 {
     /// <summary>
@@ -342,5 +343,201 @@ internal partial class Module1
     internal static unsafe double exq_sort_by_a(_exq_histogram* pHist)
     {
         return *(double*)((byte*)pHist + 24);
+    }
+
+    /// <summary>
+    /// Allocates the block that every exq_* call takes, zeroed: empty buckets and no colours, with
+    /// 8 bits kept per channel and transparency on.
+    /// </summary>
+    internal static unsafe _exq_data* exq_init()
+    {
+        byte* data = (byte*)malloc(286736);
+        for (int n = 0; n < 286736; n = n + 4)
+        {
+            *(int*)(data + n) = 0;
+        }
+        *(int*)(data + 286724) = 8;
+        *(int*)(data + 286732) = 1;
+        return (_exq_data*)data;
+    }
+
+    /// <summary>
+    /// Recomputes a node from the colours in its list: pixel count, mean colour, the spread of each
+    /// channel at +0 and their sum, the error, at +72. The list is ordered along the widest spread,
+    /// and the split point goes where cutting the list removes the most error, that gain at +64. A
+    /// node of one colour, or none, keeps gain 0 and splits at its head, so nothing moves.
+    /// </summary>
+    internal static unsafe void exq_sum_node(_exq_node* pNode)
+    {
+        byte* node = (byte*)pNode;
+        byte* first = *(byte**)(node + 84);
+        // Sums are taken relative to the first colour, so one colour comes out exact, with error 0.
+        double* sum = stackalloc double[4] { 0.0, 0.0, 0.0, 0.0 };
+        double* sum2 = stackalloc double[4] { 0.0, 0.0, 0.0, 0.0 };
+        int entries = 0;
+        int count = 0;
+        for (byte* histogram = first; histogram != null; histogram = *(byte**)(histogram + 92))
+        {
+            int num = *(int*)(histogram + 88);
+            for (int c = 0; c < 4; c++)
+            {
+                double d = *(double*)(histogram + c * 8) - *(double*)(first + c * 8);
+                sum[c] = sum[c] + d * num;
+                sum2[c] = sum2[c] + d * d * num;
+            }
+            entries = entries + 1;
+            count = count + num;
+        }
+        *(int*)(node + 80) = count;
+        double err = 0.0;
+        double whole = 0.0;
+        int widest = 0;
+        for (int c = 0; c < 4 && count != 0; c++)
+        {
+            double spread = sum2[c] - sum[c] * sum[c] / count;
+            *(double*)(node + c * 8) = spread;
+            *(double*)(node + 32 + c * 8) = *(double*)(first + c * 8) + sum[c] / count;
+            err = err + spread;
+            whole = whole + sum[c] * sum[c] / count;
+            if (spread > *(double*)(node + widest * 8))
+            {
+                widest = c;
+            }
+        }
+        *(double*)(node + 72) = err;
+        *(double*)(node + 64) = 0.0;
+        *(byte**)(node + 88) = first;
+        if (entries < 2)
+        {
+            return;
+        }
+        delegate*<_exq_histogram*, double> key = widest == 0 ? &exq_sort_by_r : widest == 1 ? &exq_sort_by_g : widest == 2 ? &exq_sort_by_b : &exq_sort_by_a;
+        nint[] items = new nint[entries];
+        double[] keys = new double[entries];
+        int k = 0;
+        for (byte* histogram = first; histogram != null; histogram = *(byte**)(histogram + 92))
+        {
+            items[k] = (nint)histogram;
+            keys[k] = key((_exq_histogram*)histogram);
+            k = k + 1;
+        }
+        Array.Sort(keys, items);
+        byte* head = null;
+        for (k = entries - 1; k >= 0; k--)
+        {
+            *(byte**)((byte*)items[k] + 92) = head;
+            head = (byte*)items[k];
+        }
+        *(byte**)(node + 84) = head;
+        *(byte**)(node + 88) = head;
+        // Cutting after entry k removes |S1|^2/N1 + |S2|^2/N2 - |S|^2/N of error, S being the sums.
+        double* left = stackalloc double[4] { 0.0, 0.0, 0.0, 0.0 };
+        int leftCount = 0;
+        for (k = 0; k < entries - 1; k++)
+        {
+            byte* histogram = (byte*)items[k];
+            int num = *(int*)(histogram + 88);
+            leftCount = leftCount + num;
+            double gain = -whole;
+            for (int c = 0; c < 4; c++)
+            {
+                left[c] = left[c] + (*(double*)(histogram + c * 8) - *(double*)(first + c * 8)) * num;
+                double right = sum[c] - left[c];
+                gain = gain + left[c] * left[c] / leftCount + right * right / (count - leftCount);
+            }
+            if (gain > *(double*)(node + 64))
+            {
+                *(double*)(node + 64) = gain;
+                *(byte**)(node + 88) = (byte*)items[k + 1];
+            }
+        }
+    }
+
+    internal static unsafe int exq_find_nearest_color(_exq_data* pExq, _exq_color* pColor)
+    {
+        return exq_find_nearest_other(pExq, pColor, -1);
+    }
+
+    /// <summary>
+    /// Returns the index of the palette colour nearest to pColor by squared distance, passing over
+    /// the one at except: 0 when there is no other.
+    /// </summary>
+    internal static unsafe int exq_find_nearest_other(_exq_data* pExq, _exq_color* pColor, int except)
+    {
+        byte* data = (byte*)pExq;
+        double best = double.MaxValue;
+        int nearest = 0;
+        for (int k = 0; k < *(int*)(data + 286720); k++)
+        {
+            double dist = 0.0;
+            for (int c = 0; c < 4; c++)
+            {
+                double d = *(double*)((byte*)pColor + c * 8) - *(double*)(data + k * 96 + 262176 + c * 8);
+                dist = dist + d * d;
+            }
+            if (k != except && dist < best)
+            {
+                best = dist;
+                nearest = k;
+            }
+        }
+        return nearest;
+    }
+
+    /// <summary>
+    /// Writes one palette index byte for each 4-byte pixel. The pixel's colour is moved by one of
+    /// four steps of a 2x2 pattern, picked by position when ordered and at random otherwise, along
+    /// the line from its nearest palette colour to the next, and the palette colour nearest to that
+    /// is taken: between two palette colours the steps mix both, on a palette colour they stay on it.
+    /// A fed pixel keeps that line at +40 and the index for each step at +72 of its histogram entry.
+    /// </summary>
+    internal static unsafe void exq_map_image_dither(_exq_data* pExq, int width, int height, byte* pIn, byte* pOut, int ordered)
+    {
+        byte* data = (byte*)pExq;
+        byte mask = (byte)(65280 >> *(int*)(data + 286724));
+        double* steps = stackalloc double[4] { -0.375, 0.125, 0.375, -0.125 };
+        double* moved = stackalloc double[4];
+        byte* unfed = stackalloc byte[104];
+        Random random = new Random();
+        for (int y = 0; y < height; y++)
+        {
+            for (int x = 0; x < width; x++)
+            {
+                byte* histogram = (byte*)exq_find_histogram(pExq, pIn);
+                // A pixel that was not fed gets its colour as exq_feed makes it, worked out anew.
+                if (histogram == null)
+                {
+                    histogram = unfed;
+                    double a = pIn[3] / 255.0;
+                    double weight = *(int*)(data + 286732) != 0 ? a : 1.0;
+                    *(double*)histogram = weight * ((byte)(pIn[0] & mask) / 255.0);
+                    *(double*)(histogram + 8) = weight * ((byte)(pIn[1] & mask) / 255.0 * 1.2000000476837158);
+                    *(double*)(histogram + 16) = weight * ((byte)(pIn[2] & mask) / 255.0 * 0.800000011920929);
+                    *(double*)(histogram + 24) = a;
+                    *(int*)(histogram + 72) = -1;
+                }
+                if (*(int*)(histogram + 72) == -1)
+                {
+                    int nearest = exq_find_nearest_color(pExq, (_exq_color*)histogram);
+                    int next = exq_find_nearest_other(pExq, (_exq_color*)histogram, nearest);
+                    for (int c = 0; c < 4; c++)
+                    {
+                        *(double*)(histogram + 40 + c * 8) = *(double*)(data + next * 96 + 262176 + c * 8) - *(double*)(data + nearest * 96 + 262176 + c * 8);
+                    }
+                    for (int s = 0; s < 4; s++)
+                    {
+                        for (int c = 0; c < 4; c++)
+                        {
+                            moved[c] = *(double*)(histogram + c * 8) + *(double*)(histogram + 40 + c * 8) * steps[s];
+                        }
+                        *(int*)(histogram + 72 + s * 4) = exq_find_nearest_color(pExq, (_exq_color*)moved);
+                    }
+                }
+                int step = ordered != 0 ? (x & 1) + 2 * (y & 1) : random.Next(4);
+                *pOut = (byte)*(int*)(histogram + 72 + step * 4);
+                pIn = pIn + 4;
+                pOut = pOut + 1;
+            }
+        }
     }
 }
