@@ -53,10 +53,13 @@ namespace Converter
                 {
                     colour* pixel = (colour*)(buffer + n * 3);
                     int nearest = 0;
+                    int best = squaredDistanceRGB(pixel, colours);
                     for (int k = 1; k < NUMOFCOLOURS; k++)
                     {
-                        if (squaredDistanceRGB(pixel, colours + k) < squaredDistanceRGB(pixel, colours + nearest))
+                        int distance = squaredDistanceRGB(pixel, colours + k);
+                        if (distance < best)
                         {
+                            best = distance;
                             nearest = k;
                         }
                     }
