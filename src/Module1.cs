@@ -226,12 +226,12 @@ internal partial class Module1
             ptr2[2] = (byte)((uint)(b / 0.800000011920929 * 255.89999389648438) & 255u);
             ptr2[3] = (byte)((uint)(a * 255.89999389648438) & 255u);
             // half is half a bucket width, so adding it before masking rounds to the nearest kept
-            // value: with 5 bits kept, half is 4 and 13 becomes 16. The fourth byte is not
-            // rounded.
+            // value: with 5 bits kept, half is 4 and 13 becomes 16. The sum is capped at 255, so
+            // 252 becomes 248, the highest kept value, not 0. The fourth byte is not rounded.
             int half = (1 << (8 - *(int*)(data + 286724))) / 2;
-            ptr2[0] = (byte)((half + ptr2[0]) & mask);
-            ptr2[1] = (byte)((half + ptr2[1]) & mask);
-            ptr2[2] = (byte)((half + ptr2[2]) & mask);
+            ptr2[0] = (byte)(Math.Min(half + ptr2[0], 255) & mask);
+            ptr2[1] = (byte)(Math.Min(half + ptr2[1], 255) & mask);
+            ptr2[2] = (byte)(Math.Min(half + ptr2[2], 255) & mask);
             ptr2 = ptr2 + 4;
             ptr3 = ptr3 + 96;
         }

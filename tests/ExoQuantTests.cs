@@ -31,6 +31,12 @@ namespace Converter.Tests
             Array.Sort(colours);
             Assert.Equal(colours, palette);
             Assert.Equal(0.0, exq_get_mean_error(pExq));
+            // With 5 bits kept, white rounds to the highest kept value.
+            *(int*)((byte*)pExq + 286724) = 5;
+            uint white = 0xFFFFFFFFu;
+            exq_set_palette(pExq, (byte*)&white, 1);
+            exq_get_palette(pExq, (byte*)&white, 1);
+            Assert.Equal(0xF8F8F8u, white & 0xFFFFFFu);
             exq_free(pExq);
         }
 
