@@ -28,31 +28,29 @@ namespace vc_attributes
 namespace std
 {
     [StructLayout(LayoutKind.Sequential, Size = 24)]
-    internal struct eg { }
-    internal struct fg { }
+    internal struct basic_string { }
+    internal struct allocator<T> { }
     [StructLayout(LayoutKind.Sequential, Size = 4)]
-    internal struct fk { }
-    internal struct bq { }
-    internal struct eu { }
-    internal struct fe { }
+    internal struct _String_iterator { }
+    internal struct _String_const_iterator { }
+    internal struct _Yarn { }
+    internal struct fpos { }
     [StructLayout(LayoutKind.Sequential, Size = 8)]
-    internal struct ie { }
-    internal struct ig { }
-    internal struct iy { }
-    internal struct iz { }
-    internal struct jc { }
-    internal struct jd { }
-    internal struct je { }
-    internal struct jf { }
-    internal struct jh { }
-    internal struct ji { }
+    internal struct ostreambuf_iterator { }
+    internal struct _List_const_iterator { }
+    internal struct list { }
+    internal struct codecvt { }
+    internal struct _List_iterator { }
+    internal struct _List_val { }
+    internal struct num_put { }
+    internal struct _List_unchecked_const_iterator { }
     [StructLayout(LayoutKind.Sequential, Size = 24)]
-    internal struct jj { }
-    internal struct ev { }
+    internal struct numpunct { }
+    internal struct basic_ostream { }
     [StructLayout(LayoutKind.Sequential, Size = 68)]
-    internal struct ew { }
+    internal struct basic_ios { }
     [StructLayout(LayoutKind.Sequential, Size = 68)]
-    internal struct ex { }
+    internal struct basic_streambuf { }
     [StructLayout(LayoutKind.Sequential, Size = 56)]
     internal struct ios_base { }
     internal struct error_code { }
@@ -64,13 +62,13 @@ namespace std
     internal struct _Iterator_base0 { }
     internal struct _Bool_struct { }
 
-    internal struct jg
+    internal struct _List_nod
     {
         internal struct _Node { }
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 88)]
-    internal struct ix
+    internal struct basic_filebuf
     {
         internal enum _Initfl
         {
@@ -143,9 +141,9 @@ namespace Converter
         /// leaves that room for the caller to fill; every change to a string goes through here.
         /// Returns the text.
         /// </summary>
-        private static unsafe sbyte* stringReplace(std.eg* self, uint _Off, uint _N0, sbyte* _Ptr, uint _Count)
+        private static unsafe sbyte* stringReplace(std.basic_string* self, uint _Off, uint _N0, sbyte* _Ptr, uint _Count)
         {
-            std.fk text;
+            std._String_iterator text;
             sbyte* old = eoc(ena(self, &text));
             uint size = (uint)(*(int*)((nint)(void*)self + 16));
             uint newSize = size - _N0 + _Count;
@@ -176,9 +174,9 @@ namespace Converter
             return result;
         }
 
-        internal static unsafe int dsm(std.eg* self, uint _Off, uint _N0, sbyte* _Ptr, uint _Count)
+        internal static unsafe int dsm(std.basic_string* self, uint _Off, uint _N0, sbyte* _Ptr, uint _Count)
         {
-            std.fk text;
+            std._String_iterator text;
             byte* left = (byte*)eoc(ena(self, &text)) + _Off;
             uint available = (uint)(*(int*)((nint)(void*)self + 16)) - _Off;
             if (available < _N0)
@@ -195,14 +193,14 @@ namespace Converter
             return _N0 < _Count ? -1 : (_N0 == _Count ? 0 : 1);
         }
 
-        internal static unsafe std.eg* dvq(std.eg* self, std.eg* _Right)
+        internal static unsafe std.basic_string* dvq(std.basic_string* self, std.basic_string* _Right)
         {
-            std.fk text;
+            std._String_iterator text;
             stringReplace(self, 0u, (uint)(*(int*)((nint)(void*)self + 16)), eoc(ena(_Right, &text)), (uint)(*(int*)((nint)(void*)_Right + 16)));
             return self;
         }
 
-        internal static unsafe std.eg* dvq(std.eg* self, uint _Count, sbyte _Ch)
+        internal static unsafe std.basic_string* dvq(std.basic_string* self, uint _Count, sbyte _Ch)
         {
             sbyte* text = stringReplace(self, 0u, (uint)(*(int*)((nint)(void*)self + 16)), null, _Count);
             for (uint index = 0u; index < _Count; index++)
@@ -212,29 +210,29 @@ namespace Converter
             return self;
         }
 
-        internal static unsafe std.eg* dxi(std.eg* self, uint _Off, uint _Count)
+        internal static unsafe std.basic_string* dxi(std.basic_string* self, uint _Off, uint _Count)
         {
             uint available = (uint)(*(int*)((nint)(void*)self + 16)) - _Off;
             stringReplace(self, _Off, _Count < available ? _Count : available, null, 0u);
             return self;
         }
 
-        internal static unsafe std.eg* emz(std.eg* self, std.eg* _Right, uint _Roff, uint _Count)
+        internal static unsafe std.basic_string* emz(std.basic_string* self, std.basic_string* _Right, uint _Roff, uint _Count)
         {
-            std.fk text;
+            std._String_iterator text;
             uint available = (uint)(*(int*)((nint)(void*)_Right + 16)) - _Roff;
             return emz(self, eoc(ena(_Right, &text)) + _Roff, _Count < available ? _Count : available);
         }
 
-        internal static unsafe std.eg* emz(std.eg* self, sbyte* _Ptr, uint _Count)
+        internal static unsafe std.basic_string* emz(std.basic_string* self, sbyte* _Ptr, uint _Count)
         {
             stringReplace(self, (uint)(*(int*)((nint)(void*)self + 16)), 0u, _Ptr, _Count);
             return self;
         }
 
-        internal static unsafe std.eg* eoy(std.eg* self, uint _Off, std.eg* _Right, uint _Roff, uint _Count)
+        internal static unsafe std.basic_string* eoy(std.basic_string* self, uint _Off, std.basic_string* _Right, uint _Roff, uint _Count)
         {
-            std.fk text;
+            std._String_iterator text;
             uint available = (uint)(*(int*)((nint)(void*)_Right + 16)) - _Roff;
             stringReplace(self, _Off, 0u, eoc(ena(_Right, &text)) + _Roff, _Count < available ? _Count : available);
             return self;
@@ -252,7 +250,7 @@ namespace Converter
             }
         }
 
-        internal static unsafe sbyte eqn(std.ew* self, sbyte _Ch)
+        internal static unsafe sbyte eqn(std.basic_ios* self, sbyte _Ch)
         {
             return _Ch;
         }
@@ -275,7 +273,7 @@ namespace Converter
         /// <summary>
         /// Leaves no get or put area: the six slots point at the buffer's own fields, zeroed.
         /// </summary>
-        internal static unsafe void epg(std.ex* self)
+        internal static unsafe void epg(std.basic_streambuf* self)
         {
             for (int offset = 8; offset < 16; offset = offset + 4)
             {
@@ -290,7 +288,7 @@ namespace Converter
         /// Puts _Ch at the put position while the count at *(offset 52) leaves room. Returns it as
         /// 0..255, or -1 when there is no room.
         /// </summary>
-        internal static unsafe int eng(std.ex* self, sbyte _Ch)
+        internal static unsafe int eng(std.basic_streambuf* self, sbyte _Ch)
         {
             int* count = (int*)(*(int*)((nint)(void*)self + 52));
             sbyte** next = (sbyte**)(*(int*)((nint)(void*)self + 36));
@@ -308,7 +306,7 @@ namespace Converter
         /// Only a converter at offset 68 holds output back, and this program makes none.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool enr(std.ix* self)
+        internal static unsafe bool enr(std.basic_filebuf* self)
         {
             return true;
         }
@@ -324,7 +322,7 @@ namespace Converter
             {
                 byte* block = (byte*)hpj(32u);
                 *(int*)((nint)(void*)block + 4) = 1;
-                dsn((std.eu*)((nint)(void*)block + 24));
+                dsn((std._Yarn*)((nint)(void*)block + 24));
                 *(block + 28) = (byte)'C';
                 *(block + 29) = 0;
                 classicLocale = block;

@@ -15,9 +15,9 @@ namespace Converter.Tests
         [DllImport("libc")]
         private static extern void rewind(_iobuf* file);
 
-        private static string Text(std.eg* text)
+        private static string Text(std.basic_string* text)
         {
-            std.fk data;
+            std._String_iterator data;
             return new string(eoc(ena(text, &data)), 0, *(int*)((byte*)text + 16));
         }
 
@@ -32,13 +32,13 @@ namespace Converter.Tests
         [Fact]
         public void String_GrowsInsertsShortensAndCopies()
         {
-            std.eg text, copy;
+            std.basic_string text, copy;
             dsg(&text, 3u, (sbyte)'a');
             fixed (byte* tail = Encoding.ASCII.GetBytes("bcdefghijklmnop\0"))
             {
                 emz(&text, (sbyte*)tail);
             }
-            std.eg middle;
+            std.basic_string middle;
             dsg(&middle, 2u, (sbyte)'-');
             eoy(&text, 1u, &middle);
             elu(&text);
@@ -56,7 +56,7 @@ namespace Converter.Tests
         [Fact]
         public void StreamWithoutBuffer_IsBad_AndThrowsForMaskedState()
         {
-            std.ew stream;
+            std.basic_ios stream;
             epc(&stream, null, false);
             Assert.Equal(4, ekx((std.ios_base*)&stream));
             Assert.False(eky((std.ios_base*)&stream));
@@ -65,7 +65,7 @@ namespace Converter.Tests
             Assert.Equal(6, ekx((std.ios_base*)&stream));
             enc(&stream, 0, false);
             Assert.Equal(4, ekx((std.ios_base*)&stream));
-            std.ew* masked = &stream;
+            std.basic_ios* masked = &stream;
             *(int*)((byte*)masked + 16) = 2;
             Assert.Throws<IOException>(() => elz(masked, 2, false));
         }
@@ -76,10 +76,10 @@ namespace Converter.Tests
         public void FileBuffer_WritesReadsPutsBackAndCloses(bool buffered)
         {
             string path = Path.GetTempFileName();
-            std.ix buffer;
+            std.basic_filebuf buffer;
             *(_iobuf**)((byte*)&buffer + 84) = fopen(path, "w+");
             sbyte* own = (sbyte*)hpj(64u);
-            Assert.True(emn(&buffer, buffered ? own : null, buffered ? 64L : 0L) == (std.ex*)&buffer);
+            Assert.True(emn(&buffer, buffered ? own : null, buffered ? 64L : 0L) == (std.basic_streambuf*)&buffer);
             _iobuf* file = *(_iobuf**)((byte*)&buffer + 84);
             Assert.True(elh((sbyte)'x', file) && elh((sbyte)'y', file));
             rewind(file);
@@ -109,12 +109,12 @@ namespace Converter.Tests
             Assert.NotEqual(id, ekc(&second));
             Assert.Equal(id, ekc(&first));
 
-            std.ex buffer;
+            std.basic_streambuf buffer;
             sbyte room;
             sbyte* begin = &room, next = &room;
             int count = 1;
             epg(&buffer, &begin, &next, &count, &begin, &next, &count);
-            std.ie inserter;
+            std.ostreambuf_iterator inserter;
             eoj(&inserter, &buffer);
             eqt(&inserter, (sbyte)'z');
             Assert.False(eok(&inserter));
@@ -126,7 +126,7 @@ namespace Converter.Tests
         [Fact]
         public void CopiesTextIntoAllocatedBlocks_AndFreesThem()
         {
-            std.jj blocks;
+            std.numpunct blocks;
             fixed (byte* name = Encoding.ASCII.GetBytes("C\0"))
             {
                 for (int offset = 8; offset <= 20; offset = offset + (offset == 8 ? 8 : 4))

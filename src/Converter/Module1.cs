@@ -8,7 +8,7 @@ namespace Converter
     partial class Module1
     {
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool dxz(std.eg* _Left, sbyte* _Right)
+        internal static unsafe bool dxz(std.basic_string* _Left, sbyte* _Right)
         {
             sbyte* cursor = _Right;
             if ((int)(*_Right) != 0)
@@ -25,18 +25,18 @@ namespace Converter
             return (byte)(((int)(dsm(_Left, 0u, (uint)(*(int*)((nint)(void*)_Left + 16)), _Right, (uint)length)) == 0 ? 1 : 0)) != 0;
         }
 
-        internal static unsafe std.fg* dya(std.fg* _Arg)
+        internal static unsafe std.allocator<sbyte>* dya(std.allocator<sbyte>* _Arg)
         {
             return _Arg;
         }
 
-        internal static unsafe std.eg* dyb(std.eg* _Arg)
+        internal static unsafe std.basic_string* dyb(std.basic_string* _Arg)
         {
             return _Arg;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool dyc(std.fg* _Left, std.fg* _Right)
+        internal static unsafe bool dyc(std.allocator<sbyte>* _Left, std.allocator<sbyte>* _Right)
         {
             return false;
         }
@@ -57,7 +57,7 @@ namespace Converter
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool dym(std.fg* left, std.fg* right)
+        internal static unsafe bool dym(std.allocator<sbyte>* left, std.allocator<sbyte>* right)
         {
             return true;
         }
@@ -216,7 +216,7 @@ namespace Converter
         internal static unsafe sbyte* eke(std.locale* locale)
         {
             uint pointerValue;
-            std.eu* name = (std.eu*)(*(int*)locale + 24);
+            std._Yarn* name = (std._Yarn*)(*(int*)locale + 24);
             pointerValue = (uint)(*(int*)name);
             nint result;
             // A null pointer at the start of the name block means the text is stored inline 4
@@ -583,17 +583,17 @@ namespace Converter
             return buffer;
         }
 
-        internal static unsafe std.eg* kve(std.eg* self, std.eg* _Right)
+        internal static unsafe std.basic_string* kve(std.basic_string* self, std.basic_string* _Right)
         {
             return dvq(self, _Right);
         }
 
-        internal static unsafe void elu(std.eg* self)
+        internal static unsafe void elu(std.basic_string* self)
         {
             dxi(self, (uint)(*(int*)((nint)(void*)self + 16) - 1), uint.MaxValue);
         }
 
-        internal static unsafe std.eu* dsn(std.eu* self)
+        internal static unsafe std._Yarn* dsn(std._Yarn* self)
         {
             *(int*)self = 0;
             *(sbyte*)((nint)(void*)self + 4) = 0;
@@ -604,7 +604,7 @@ namespace Converter
         /// A zero _State leaves the stream untouched. Otherwise the new bits are ORed into the
         /// current state, while enc below replaces the state outright.
         /// </summary>
-        internal static unsafe void elz(std.ew* self, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
+        internal static unsafe void elz(std.basic_ios* self, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
         {
             if (_State != 0)
             {
@@ -623,12 +623,12 @@ namespace Converter
             }
         }
 
-        internal static unsafe std.ex* ema(std.ew* self)
+        internal static unsafe std.basic_streambuf* ema(std.basic_ios* self)
         {
-            return (std.ex*)(*(int*)((nint)(void*)self + 56));
+            return (std.basic_streambuf*)(*(int*)((nint)(void*)self + 56));
         }
 
-        internal static unsafe void emf(std.ix* self)
+        internal static unsafe void emf(std.basic_filebuf* self)
         {
             _iobuf* file = (_iobuf*)(*(int*)((nint)(void*)self + 84));
             if (file != null)
@@ -637,7 +637,7 @@ namespace Converter
             }
         }
 
-        internal static unsafe void emg(std.ix* self)
+        internal static unsafe void emg(std.basic_filebuf* self)
         {
             _iobuf* file = (_iobuf*)(*(int*)((nint)(void*)self + 84));
             if (file != null)
@@ -650,7 +650,7 @@ namespace Converter
         /// Only a null buffer together with a zero count selects mode 4; every other pair selects
         /// mode 0.
         /// </summary>
-        internal static unsafe std.ex* emn(std.ix* self, sbyte* _Buffer, long _Count)
+        internal static unsafe std.basic_streambuf* emn(std.basic_filebuf* self, sbyte* _Buffer, long _Count)
         {
             int mode;
             _iobuf* file = (_iobuf*)(*(int*)((nint)(void*)self + 84));
@@ -667,14 +667,14 @@ namespace Converter
                 // If setvbuf fails, the object is left as it was and null is returned.
                 if (setvbuf(file, _Buffer, mode, (uint)_Count) == 0)
                 {
-                    enq(self, file, std.ix._Initfl._Openfl);
-                    return (std.ex*)self;
+                    enq(self, file, std.basic_filebuf._Initfl._Openfl);
+                    return (std.basic_streambuf*)self;
                 }
             }
             return null;
         }
 
-        internal static unsafe uint emu(std.iy* self)
+        internal static unsafe uint emu(std.list* self)
         {
             return (uint)(*(int*)((nint)(void*)self + 4));
         }
@@ -683,7 +683,7 @@ namespace Converter
         /// Capacity 15 with size 0 and a leading zero byte puts the string in inline mode before
         /// dvq fills it.
         /// </summary>
-        internal static unsafe std.eg* dsg(std.eg* self, uint _Count, sbyte _Ch)
+        internal static unsafe std.basic_string* dsg(std.basic_string* self, uint _Count, sbyte _Ch)
         {
             *(int*)((nint)(void*)self + 20) = 15;
             *(int*)((nint)(void*)self + 16) = 0;
@@ -692,7 +692,7 @@ namespace Converter
             return self;
         }
 
-        internal static unsafe std.fk* ena(std.eg* self, std.fk* result)
+        internal static unsafe std._String_iterator* ena(std.basic_string* self, std._String_iterator* result)
         {
             sbyte* data;
             // A capacity of 16 or more means the text lives in a separate block pointed to from
@@ -709,7 +709,7 @@ namespace Converter
             return result;
         }
 
-        internal static unsafe void enc(std.ew* self, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
+        internal static unsafe void enc(std.basic_ios* self, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
         {
             int state;
             if (*(int*)((nint)(void*)self + 56) == 0)
@@ -723,7 +723,7 @@ namespace Converter
             ekq((std.ios_base*)self, state, _Reraise);
         }
 
-        internal static unsafe sbyte end(std.ew* self)
+        internal static unsafe sbyte end(std.basic_ios* self)
         {
             return *(sbyte*)((nint)(void*)self + 64);
         }
@@ -732,9 +732,9 @@ namespace Converter
         /// The result turns null when no file is held, when enr fails or when fclose fails. enr
         /// failing does not stop the fclose call.
         /// </summary>
-        internal static unsafe std.ix* enp(std.ix* self)
+        internal static unsafe std.basic_filebuf* enp(std.basic_filebuf* self)
         {
-            std.ix* result = self;
+            std.basic_filebuf* result = self;
             if (*(int*)((nint)(void*)self + 84) == 0)
             {
                 result = null;
@@ -752,23 +752,23 @@ namespace Converter
             }
             *(sbyte*)((nint)(void*)self + 80) = 0;
             *(sbyte*)((nint)(void*)self + 73) = 0;
-            epg((std.ex*)self);
+            epg((std.basic_streambuf*)self);
             *(int*)((nint)(void*)self + 84) = 0;
             *(int*)((nint)(void*)self + 76) = beg;
             *(int*)((nint)(void*)self + 68) = 0;
             return result;
         }
 
-        internal static unsafe void enq(std.ix* self, _iobuf* _File, std.ix._Initfl _Which)
+        internal static unsafe void enq(std.basic_filebuf* self, _iobuf* _File, std.basic_filebuf._Initfl _Which)
         {
             _iobuf* countPointer;
             sbyte** basePointer;
             // Byte 80 records whether the file was opened through this object, as opposed to being
             // attached.
-            int isOpened = _Which == std.ix._Initfl._Openfl ? 1 : 0;
+            int isOpened = _Which == std.basic_filebuf._Initfl._Openfl ? 1 : 0;
             *(sbyte*)((nint)(void*)self + 80) = (sbyte)isOpened;
             *(sbyte*)((nint)(void*)self + 73) = 0;
-            epg((std.ex*)self);
+            epg((std.basic_streambuf*)self);
             // With a null file, the six area pointers keep whatever epg has just set.
             if (_File != null)
             {
@@ -788,34 +788,34 @@ namespace Converter
             *(int*)((nint)(void*)self + 68) = 0;
         }
 
-        internal static unsafe std.jd* enw(std.iy* self, std.jd* result)
+        internal static unsafe std._List_iterator* enw(std.list* self, std._List_iterator* result)
         {
             *(int*)result = *(int*)self;
             return result;
         }
 
-        internal static unsafe void eoa(std.je* self)
+        internal static unsafe void eoa(std._List_val* self)
         {
             delete((void*)(*(int*)self));
         }
 
-        internal static unsafe std.iz* eob(std.iz* self)
+        internal static unsafe std.allocator<xy>* eob(std.allocator<xy>* self)
         {
             return self;
         }
 
         [SpecialName]
-        internal static unsafe std.iz* eob(std.iz* self, std.iz* other)
+        internal static unsafe std.allocator<xy>* eob(std.allocator<xy>* self, std.allocator<xy>* other)
         {
             return self;
         }
 
-        internal static unsafe sbyte* eoc(std.fk* self)
+        internal static unsafe sbyte* eoc(std._String_iterator* self)
         {
             return (sbyte*)(*(int*)self);
         }
 
-        internal static unsafe std.ie* eoj(std.ie* self, std.ex* _Sb)
+        internal static unsafe std.ostreambuf_iterator* eoj(std.ostreambuf_iterator* self, std.basic_streambuf* _Sb)
         {
             *(sbyte*)self = 0;
             *(int*)((nint)(void*)self + 4) = (int)_Sb;
@@ -823,12 +823,12 @@ namespace Converter
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool eok(std.ie* self)
+        internal static unsafe bool eok(std.ostreambuf_iterator* self)
         {
             return *(byte*)self != 0;
         }
 
-        internal static unsafe std.fe* dwz(std.fe* self, int _State, long _Fileposition)
+        internal static unsafe std.fpos* dwz(std.fpos* self, int _State, long _Fileposition)
         {
             *(long*)self = 0L;
             *(long*)((nint)(void*)self + 8) = _Fileposition;
@@ -836,42 +836,42 @@ namespace Converter
             return self;
         }
 
-        internal static unsafe int eol(std.fe* self)
+        internal static unsafe int eol(std.fpos* self)
         {
             return *(int*)((nint)(void*)self + 16);
         }
 
-        internal static unsafe long eom(std.fe* self)
+        internal static unsafe long eom(std.fpos* self)
         {
             return *(long*)((nint)(void*)self + 8);
         }
 
-        internal static unsafe long eon(std.fe* self)
+        internal static unsafe long eon(std.fpos* self)
         {
             return (int)(*(long*)((nint)(void*)self + 8)) + *(long*)self;
         }
 
-        internal static unsafe int eor(std.jc* self, int* _State, sbyte* _First1, sbyte* _Last1, sbyte** _Mid1, sbyte* _First2, sbyte* _Last2, sbyte** _Mid2)
+        internal static unsafe int eor(std.codecvt* self, int* _State, sbyte* _First1, sbyte* _Last1, sbyte** _Mid1, sbyte* _First2, sbyte* _Last2, sbyte** _Mid2)
         {
             *_Mid1 = _First1;
             *_Mid2 = _First2;
             return 3;
         }
 
-        internal static unsafe int eos(std.jc* self, int* _State, sbyte* _First1, sbyte* _Last1, sbyte** _Mid1, sbyte* _First2, sbyte* _Last2, sbyte** _Mid2)
+        internal static unsafe int eos(std.codecvt* self, int* _State, sbyte* _First1, sbyte* _Last1, sbyte** _Mid1, sbyte* _First2, sbyte* _Last2, sbyte** _Mid2)
         {
             *_Mid1 = _First1;
             *_Mid2 = _First2;
             return 3;
         }
 
-        internal static unsafe int eot(std.jc* self, int* _State, sbyte* _First2, sbyte* _Last2, sbyte** _Mid2)
+        internal static unsafe int eot(std.codecvt* self, int* _State, sbyte* _First2, sbyte* _Last2, sbyte** _Mid2)
         {
             *_Mid2 = _First2;
             return 3;
         }
 
-        internal static unsafe int eou(std.jc* self, int* _State, sbyte* _First1, sbyte* _Last1, uint _Count)
+        internal static unsafe int eou(std.codecvt* self, int* _State, sbyte* _First1, sbyte* _Last1, uint _Count)
         {
             // Returns the smaller of _Count and the bytes between _First1 and _Last1.
             int available = (int)(_Last1 - _First1);
@@ -887,20 +887,20 @@ namespace Converter
             return (int)count;
         }
 
-        internal static unsafe xy* eov(std.jd* self)
+        internal static unsafe xy* eov(std._List_iterator* self)
         {
             return (xy*)(*(int*)self + 8);
         }
 
-        internal static unsafe std.ev* epb(std.ew* self)
+        internal static unsafe std.basic_ostream* epb(std.basic_ios* self)
         {
-            return (std.ev*)(*(int*)((nint)(void*)self + 60));
+            return (std.basic_ostream*)(*(int*)((nint)(void*)self + 60));
         }
 
         /// <summary>
         /// Offset 56 is read as the buffer pointer by ema, elz and enc, and offset 60 by epb.
         /// </summary>
-        internal static unsafe void epc(std.ew* self, std.ex* _Strbuf, [MarshalAs(UnmanagedType.U1)] bool _Isstd)
+        internal static unsafe void epc(std.basic_ios* self, std.basic_streambuf* _Strbuf, [MarshalAs(UnmanagedType.U1)] bool _Isstd)
         {
             elf((std.ios_base*)self);
             *(int*)((nint)(void*)self + 56) = (int)_Strbuf;
@@ -921,7 +921,7 @@ namespace Converter
         /// <summary>
         /// Get-area pointers go to offsets 16, 32 and 48, and put-area pointers to 20, 36 and 52.
         /// </summary>
-        internal static unsafe void epg(std.ex* self, sbyte** _Gf, sbyte** _Gn, int* _Gc, sbyte** _Pf, sbyte** _Pn, int* _Pc)
+        internal static unsafe void epg(std.basic_streambuf* self, sbyte** _Gf, sbyte** _Gn, int* _Gc, sbyte** _Pf, sbyte** _Pn, int* _Pc)
         {
             *(int*)((nint)(void*)self + 16) = (int)_Gf;
             *(int*)((nint)(void*)self + 20) = (int)_Pf;
@@ -931,33 +931,33 @@ namespace Converter
             *(int*)((nint)(void*)self + 52) = (int)_Pc;
         }
 
-        internal static unsafe std.jg._Node** epj(std.jg._Node* _Pnode)
+        internal static unsafe std._List_nod._Node** epj(std._List_nod._Node* _Pnode)
         {
-            return (std.jg._Node**)_Pnode;
+            return (std._List_nod._Node**)_Pnode;
         }
 
-        internal static unsafe std.jg._Node** epk(std.jg._Node* _Pnode)
+        internal static unsafe std._List_nod._Node** epk(std._List_nod._Node* _Pnode)
         {
-            return (std.jg._Node**)((nint)(void*)_Pnode + 4);
+            return (std._List_nod._Node**)((nint)(void*)_Pnode + 4);
         }
 
-        internal static unsafe std.jg* epl(std.jg* self, std.iz* _Al)
+        internal static unsafe std._List_nod* epl(std._List_nod* self, std.allocator<xy>* _Al)
         {
             return self;
         }
 
-        internal static unsafe void epm(std.jh* self, std.jg._Node* _Ptr, uint _Count)
+        internal static unsafe void epm(std.allocator<std._List_nod._Node>* self, std._List_nod._Node* _Ptr, uint _Count)
         {
             delete((void*)_Ptr);
         }
 
-        internal static unsafe std.fk* epo(std.fk* self, sbyte* _Parg, std._Container_base0* _Pstring)
+        internal static unsafe std._String_iterator* epo(std._String_iterator* self, sbyte* _Parg, std._Container_base0* _Pstring)
         {
             *(int*)self = (int)_Parg;
             return self;
         }
 
-        internal static unsafe sbyte* epp(std.bq* self)
+        internal static unsafe sbyte* epp(std._String_const_iterator* self)
         {
             return (sbyte*)(*(int*)self);
         }
@@ -966,7 +966,7 @@ namespace Converter
         /// Builds a printf format of the form %[+][#].*[spec]conv. For example, flags 32|8192 with
         /// spec 'L' give "%+.*Lf". _Fmt needs room for 8 chars including the terminator.
         /// </summary>
-        internal static unsafe sbyte* eps(std.jf* self, sbyte* _Fmt, sbyte _Spec, int _Flags)
+        internal static unsafe sbyte* eps(std.num_put* self, sbyte* _Fmt, sbyte _Spec, int _Flags)
         {
             *_Fmt = (sbyte)'%';
             sbyte* cursor = _Fmt + 1;
@@ -1018,7 +1018,7 @@ namespace Converter
         /// Builds an integer printf format. For example, spec "ld" with flags 32 gives "%+ld". At
         /// most 8 chars are written, including the terminator.
         /// </summary>
-        internal static unsafe sbyte* epu(std.jf* self, sbyte* _Fmt, sbyte* _Spec, int _Flags)
+        internal static unsafe sbyte* epu(std.num_put* self, sbyte* _Fmt, sbyte* _Spec, int _Flags)
         {
             *_Fmt = (sbyte)'%';
             sbyte* cursor = _Fmt + 1;
@@ -1071,46 +1071,46 @@ namespace Converter
             return _Fmt;
         }
 
-        internal static unsafe std.jd* epz(std.jd* self, std.jg._Node* _Pnode, std.je* _Plist)
+        internal static unsafe std._List_iterator* epz(std._List_iterator* self, std._List_nod._Node* _Pnode, std._List_val* _Plist)
         {
             *(int*)self = (int)_Pnode;
             return self;
         }
 
-        internal static unsafe xy* eqa(std.ig* self)
+        internal static unsafe xy* eqa(std._List_const_iterator* self)
         {
             return (xy*)(*(int*)self + 8);
         }
 
-        internal static unsafe std.jg._Node* eqc(std.ji* self)
+        internal static unsafe std._List_nod._Node* eqc(std._List_unchecked_const_iterator* self)
         {
-            return (std.jg._Node*)(*(int*)self);
+            return (std._List_nod._Node*)(*(int*)self);
         }
 
-        internal static unsafe sbyte eqg(std.jj* self)
+        internal static unsafe sbyte eqg(std.numpunct* self)
         {
             return *(sbyte*)((nint)(void*)self + 12);
         }
 
-        internal static unsafe sbyte eqh(std.jj* self)
+        internal static unsafe sbyte eqh(std.numpunct* self)
         {
             return *(sbyte*)((nint)(void*)self + 13);
         }
 
-        internal static unsafe xy* eqp(std.jg._Node* _Pnode)
+        internal static unsafe xy* eqp(std._List_nod._Node* _Pnode)
         {
             return (xy*)((nint)(void*)_Pnode + 8);
         }
 
-        internal static unsafe std.bq* eqq(std.bq* self, sbyte* _Parg, std._Container_base0* _Pstring)
+        internal static unsafe std._String_const_iterator* eqq(std._String_const_iterator* self, sbyte* _Parg, std._Container_base0* _Pstring)
         {
             *(int*)self = (int)_Parg;
             return self;
         }
 
-        internal static unsafe std.ie* eqt(std.ie* self, sbyte _Right)
+        internal static unsafe std.ostreambuf_iterator* eqt(std.ostreambuf_iterator* self, sbyte _Right)
         {
-            std.ex* buffer = (std.ex*)(*(int*)((nint)(void*)self + 4));
+            std.basic_streambuf* buffer = (std.basic_streambuf*)(*(int*)((nint)(void*)self + 4));
             // A missing buffer and a failed write both set the flag byte that eok reads.
             if (buffer == null || eng(buffer, _Right) == -1)
             {
@@ -1119,30 +1119,30 @@ namespace Converter
             return self;
         }
 
-        internal static unsafe std.ie* equ(std.ie* self)
+        internal static unsafe std.ostreambuf_iterator* equ(std.ostreambuf_iterator* self)
         {
             return self;
         }
 
-        internal static unsafe std.ie* eqv(std.ie* self)
+        internal static unsafe std.ostreambuf_iterator* eqv(std.ostreambuf_iterator* self)
         {
             return self;
         }
 
-        internal static unsafe std.ig* eqw(std.ig* self, std.jg._Node* _Pnode, std.je* _Plist)
+        internal static unsafe std._List_const_iterator* eqw(std._List_const_iterator* self, std._List_nod._Node* _Pnode, std._List_val* _Plist)
         {
             *(int*)self = (int)_Pnode;
             return self;
         }
 
-        internal static unsafe void era(std.jj* self)
+        internal static unsafe void era(std.numpunct* self)
         {
             fqs((void*)(*(int*)((nint)(void*)self + 8)));
             fqs((void*)(*(int*)((nint)(void*)self + 16)));
             fqs((void*)(*(int*)((nint)(void*)self + 20)));
         }
 
-        internal static unsafe std.ji* erb(std.ji* self, std.jg._Node* _Pnode, std.je* _Plist)
+        internal static unsafe std._List_unchecked_const_iterator* erb(std._List_unchecked_const_iterator* self, std._List_nod._Node* _Pnode, std._List_val* _Plist)
         {
             *(int*)self = (int)_Pnode;
             return self;
@@ -1153,10 +1153,10 @@ namespace Converter
             return _Arg;
         }
 
-        internal static unsafe void ern(std.jh* _Alval, std.jg._Node* _Pdest)
+        internal static unsafe void ern(std.allocator<std._List_nod._Node>* _Alval, std._List_nod._Node* _Pdest)
         { }
 
-        internal static unsafe std.jh* erp(std.jh* self, std.iz* other)
+        internal static unsafe std.allocator<std._List_nod._Node>* erp(std.allocator<std._List_nod._Node>* self, std.allocator<xy>* other)
         {
             return self;
         }
@@ -1166,12 +1166,12 @@ namespace Converter
             return _Byte;
         }
 
-        internal static unsafe std.eg* emz(std.eg* self, std.eg* _Right)
+        internal static unsafe std.basic_string* emz(std.basic_string* self, std.basic_string* _Right)
         {
             return emz(self, _Right, 0u, uint.MaxValue);
         }
 
-        internal static unsafe std.eg* emz(std.eg* self, sbyte* _Ptr)
+        internal static unsafe std.basic_string* emz(std.basic_string* self, sbyte* _Ptr)
         {
             sbyte* cursor = _Ptr;
             if (*_Ptr != 0)
@@ -1186,30 +1186,30 @@ namespace Converter
             return emz(self, _Ptr, (uint)length);
         }
 
-        internal static unsafe std.eg* eoy(std.eg* self, uint _Off, std.eg* _Right)
+        internal static unsafe std.basic_string* eoy(std.basic_string* self, uint _Off, std.basic_string* _Right)
         {
             return eoy(self, _Off, _Right, 0u, uint.MaxValue);
         }
 
-        internal static unsafe uint erw(std.eg* self)
+        internal static unsafe uint erw(std.basic_string* self)
         {
             return (uint)(*(int*)((nint)(void*)self + 20));
         }
 
-        internal static unsafe void ery(std.jh* self, std.jg._Node* _Ptr)
+        internal static unsafe void ery(std.allocator<std._List_nod._Node>* self, std._List_nod._Node* _Ptr)
         { }
 
-        internal static unsafe uint esc(std.iy* self)
+        internal static unsafe uint esc(std.list* self)
         {
             return 536870911u;
         }
 
-        internal static unsafe uint esg(std.iz* self)
+        internal static unsafe uint esg(std.allocator<xy>* self)
         {
             return 536870911u;
         }
 
-        internal static unsafe void esi(std.jc* self, std._Locinfo* _Lobj)
+        internal static unsafe void esi(std.codecvt* self, std._Locinfo* _Lobj)
         { }
 
         internal static unsafe void esk()
@@ -1227,7 +1227,7 @@ namespace Converter
             ajm = 0;
         }
 
-        internal static unsafe std.eg* esn(std.eg* _Arg)
+        internal static unsafe std.basic_string* esn(std.basic_string* _Arg)
         {
             return _Arg;
         }
@@ -1247,7 +1247,7 @@ namespace Converter
             bcx = 0;
         }
 
-        internal static unsafe void esv(std.jg._Node* _Ptr)
+        internal static unsafe void esv(std._List_nod._Node* _Ptr)
         { }
 
         internal static unsafe sbyte* esw(sbyte* _Ptr, sbyte* _Dummy, _Cvtvec* _Cvt)
