@@ -95,8 +95,9 @@ namespace Converter
     partial class Module1
     {
         internal static int ajk, acm, ajm, bdo, bds, bcx;
-        // The last locale id handed out (ekc), and the initial conversion state of a file buffer.
-        internal static int bvv, beg;
+        // The last locale id handed out (locale::id's op_Implicit), and the initial conversion state
+        // of a file buffer.
+        internal static int _Id_cnt, _Stinit;
         internal static double bar, bbo, bek, ben;
         internal static vc_attributes.YesNoMaybe bbu, bcr, bcb, bes, bey, bew;
         internal static vc_attributes.AccessType bbq, bcl, bax, bbs, beo, bex, bel, beq;
@@ -104,13 +105,13 @@ namespace Converter
         private static readonly nint[] standardStreams = new nint[8];
         private static readonly List<nint> registeredFacets = new List<nint>();
         private static readonly object[] runtimeLocks = { new object(), new object(), new object(), new object() };
-        private static readonly unsafe nint iostreamCategory = (nint)hpj(4);
+        private static readonly unsafe nint iostreamCategory = (nint)new_array(4);
         private static unsafe void* classicLocale;
 
         [DllImport("libc")]
         private static extern unsafe void* memmove(void* _Dst, void* _Src, uint _Size);
 
-        internal static unsafe void* hpj(uint _Size)
+        internal static unsafe void* @new(uint _Size)
         {
             void* block = malloc(_Size);
             // A size that can't be had throws, as operator new does.
@@ -121,9 +122,9 @@ namespace Converter
             return block;
         }
 
-        internal static unsafe void* @new(uint _Size)
+        internal static unsafe void* new_array(uint _Size)
         {
-            return hpj(_Size);
+            return @new(_Size);
         }
 
         internal static unsafe void delete(void* _Ptr)
@@ -131,9 +132,9 @@ namespace Converter
             free(_Ptr);
         }
 
-        internal static unsafe void fqs(void* _Ptr)
+        internal static unsafe void delete_array(void* _Ptr)
         {
-            free(_Ptr);
+            delete(_Ptr);
         }
 
         /// <summary>
@@ -144,16 +145,16 @@ namespace Converter
         private static unsafe sbyte* stringReplace(std.basic_string* self, uint _Off, uint _N0, sbyte* _Ptr, uint _Count)
         {
             std._String_iterator text;
-            sbyte* old = eoc(ena(self, &text));
+            sbyte* old = op_MemberSelection(begin(self, &text));
             uint size = (uint)(*(int*)((nint)(void*)self + 16));
             uint newSize = size - _N0 + _Count;
             sbyte* result = old;
-            if (erw(self) < newSize)
+            if (capacity(self) < newSize)
             {
-                uint capacity = newSize | 15;
-                result = (sbyte*)hpj(capacity + 1);
+                uint newCapacity = newSize | 15;
+                result = (sbyte*)new_array(newCapacity + 1);
                 memmove(result, old, _Off);
-                *(int*)((nint)(void*)self + 20) = (int)capacity;
+                *(int*)((nint)(void*)self + 20) = (int)newCapacity;
             }
             // The tail moves with its terminator.
             memmove(result + _Off + _Count, old + _Off + _N0, size - _Off - _N0 + 1);
@@ -166,7 +167,7 @@ namespace Converter
             {
                 if (old != (sbyte*)self)
                 {
-                    fqs(old);
+                    delete_array(old);
                 }
                 *(int*)self = (int)result;
             }
@@ -174,10 +175,10 @@ namespace Converter
             return result;
         }
 
-        internal static unsafe int dsm(std.basic_string* self, uint _Off, uint _N0, sbyte* _Ptr, uint _Count)
+        internal static unsafe int compare(std.basic_string* self, uint _Off, uint _N0, sbyte* _Ptr, uint _Count)
         {
             std._String_iterator text;
-            byte* left = (byte*)eoc(ena(self, &text)) + _Off;
+            byte* left = (byte*)op_MemberSelection(begin(self, &text)) + _Off;
             uint available = (uint)(*(int*)((nint)(void*)self + 16)) - _Off;
             if (available < _N0)
             {
@@ -193,14 +194,14 @@ namespace Converter
             return _N0 < _Count ? -1 : (_N0 == _Count ? 0 : 1);
         }
 
-        internal static unsafe std.basic_string* dvq(std.basic_string* self, std.basic_string* _Right)
+        internal static unsafe std.basic_string* assign(std.basic_string* self, std.basic_string* _Right)
         {
             std._String_iterator text;
-            stringReplace(self, 0u, (uint)(*(int*)((nint)(void*)self + 16)), eoc(ena(_Right, &text)), (uint)(*(int*)((nint)(void*)_Right + 16)));
+            stringReplace(self, 0u, (uint)(*(int*)((nint)(void*)self + 16)), op_MemberSelection(begin(_Right, &text)), (uint)(*(int*)((nint)(void*)_Right + 16)));
             return self;
         }
 
-        internal static unsafe std.basic_string* dvq(std.basic_string* self, uint _Count, sbyte _Ch)
+        internal static unsafe std.basic_string* assign(std.basic_string* self, uint _Count, sbyte _Ch)
         {
             sbyte* text = stringReplace(self, 0u, (uint)(*(int*)((nint)(void*)self + 16)), null, _Count);
             for (uint index = 0u; index < _Count; index++)
@@ -210,38 +211,38 @@ namespace Converter
             return self;
         }
 
-        internal static unsafe std.basic_string* dxi(std.basic_string* self, uint _Off, uint _Count)
+        internal static unsafe std.basic_string* erase(std.basic_string* self, uint _Off, uint _Count)
         {
             uint available = (uint)(*(int*)((nint)(void*)self + 16)) - _Off;
             stringReplace(self, _Off, _Count < available ? _Count : available, null, 0u);
             return self;
         }
 
-        internal static unsafe std.basic_string* emz(std.basic_string* self, std.basic_string* _Right, uint _Roff, uint _Count)
+        internal static unsafe std.basic_string* append(std.basic_string* self, std.basic_string* _Right, uint _Roff, uint _Count)
         {
             std._String_iterator text;
             uint available = (uint)(*(int*)((nint)(void*)_Right + 16)) - _Roff;
-            return emz(self, eoc(ena(_Right, &text)) + _Roff, _Count < available ? _Count : available);
+            return append(self, op_MemberSelection(begin(_Right, &text)) + _Roff, _Count < available ? _Count : available);
         }
 
-        internal static unsafe std.basic_string* emz(std.basic_string* self, sbyte* _Ptr, uint _Count)
+        internal static unsafe std.basic_string* append(std.basic_string* self, sbyte* _Ptr, uint _Count)
         {
             stringReplace(self, (uint)(*(int*)((nint)(void*)self + 16)), 0u, _Ptr, _Count);
             return self;
         }
 
-        internal static unsafe std.basic_string* eoy(std.basic_string* self, uint _Off, std.basic_string* _Right, uint _Roff, uint _Count)
+        internal static unsafe std.basic_string* insert(std.basic_string* self, uint _Off, std.basic_string* _Right, uint _Roff, uint _Count)
         {
             std._String_iterator text;
             uint available = (uint)(*(int*)((nint)(void*)_Right + 16)) - _Roff;
-            stringReplace(self, _Off, 0u, eoc(ena(_Right, &text)) + _Roff, _Count < available ? _Count : available);
+            stringReplace(self, _Off, 0u, op_MemberSelection(begin(_Right, &text)) + _Roff, _Count < available ? _Count : available);
             return self;
         }
 
         /// <summary>
         /// A state bit that the exception mask at offset 16 also holds throws.
         /// </summary>
-        internal static unsafe void ekq(std.ios_base* ios, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
+        internal static unsafe void clear(std.ios_base* ios, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
         {
             *(int*)((nint)(void*)ios + 12) = _State;
             if ((_State & *(int*)((nint)(void*)ios + 16)) != 0)
@@ -250,7 +251,7 @@ namespace Converter
             }
         }
 
-        internal static unsafe sbyte eqn(std.basic_ios* self, sbyte _Ch)
+        internal static unsafe sbyte widen(std.basic_ios* self, sbyte _Ch)
         {
             return _Ch;
         }
@@ -259,7 +260,7 @@ namespace Converter
         /// Gives a standard stream its slot in the runtime's table, kept at offset 8; slot 0 means
         /// none.
         /// </summary>
-        internal static unsafe void fuf(std.ios_base* ios)
+        internal static unsafe void _Addstd(std.ios_base* ios)
         {
             int slot = 1;
             while (slot < 7 && standardStreams[slot] != 0 && standardStreams[slot] != (nint)ios)
@@ -273,7 +274,7 @@ namespace Converter
         /// <summary>
         /// Leaves no get or put area: the six slots point at the buffer's own fields, zeroed.
         /// </summary>
-        internal static unsafe void epg(std.basic_streambuf* self)
+        internal static unsafe void _Init(std.basic_streambuf* self)
         {
             for (int offset = 8; offset < 16; offset = offset + 4)
             {
@@ -281,14 +282,14 @@ namespace Converter
                 *(int*)((nint)(void*)self + offset + 16) = 0;
                 *(int*)((nint)(void*)self + offset + 32) = 0;
             }
-            epg(self, (sbyte**)((nint)(void*)self + 8), (sbyte**)((nint)(void*)self + 24), (int*)((nint)(void*)self + 40), (sbyte**)((nint)(void*)self + 12), (sbyte**)((nint)(void*)self + 28), (int*)((nint)(void*)self + 44));
+            _Init(self, (sbyte**)((nint)(void*)self + 8), (sbyte**)((nint)(void*)self + 24), (int*)((nint)(void*)self + 40), (sbyte**)((nint)(void*)self + 12), (sbyte**)((nint)(void*)self + 28), (int*)((nint)(void*)self + 44));
         }
 
         /// <summary>
         /// Puts _Ch at the put position while the count at *(offset 52) leaves room. Returns it as
         /// 0..255, or -1 when there is no room.
         /// </summary>
-        internal static unsafe int eng(std.basic_streambuf* self, sbyte _Ch)
+        internal static unsafe int sputc(std.basic_streambuf* self, sbyte _Ch)
         {
             int* count = (int*)(*(int*)((nint)(void*)self + 52));
             sbyte** next = (sbyte**)(*(int*)((nint)(void*)self + 36));
@@ -306,37 +307,37 @@ namespace Converter
         /// Only a converter at offset 68 holds output back, and this program makes none.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool enr(std.basic_filebuf* self)
+        internal static unsafe bool _Endwrite(std.basic_filebuf* self)
         {
             return true;
         }
 
         /// <summary>
         /// The one locale implementation, the classic "C" locale: a reference count at offset 4,
-        /// and its name at 24 as eke reads it, inline at 28.
+        /// and its name at 24 as _C_str reads it, inline at 28.
         /// </summary>
-        internal static unsafe void* gir()
+        internal static unsafe void* _Getgloballocale()
         {
-            kuf(0);
+            _Lockit_ctor(0);
             if (classicLocale == null)
             {
-                byte* block = (byte*)hpj(32u);
+                byte* block = (byte*)new_array(32u);
                 *(int*)((nint)(void*)block + 4) = 1;
-                dsn((std._Yarn*)((nint)(void*)block + 24));
+                _Yarn((std._Yarn*)((nint)(void*)block + 24));
                 *(block + 28) = (byte)'C';
                 *(block + 29) = 0;
                 classicLocale = block;
             }
-            kug(0);
+            _Lockit_dtor(0);
             return classicLocale;
         }
 
-        internal static unsafe int gje()
+        internal static unsafe int _Init()
         {
-            return (int)gir();
+            return (int)_Getgloballocale();
         }
 
-        internal static unsafe void dnz(std.locale.facet* facet)
+        internal static unsafe void _Incref(std.locale.facet* facet)
         {
             Interlocked.Increment(ref *(int*)((nint)(void*)facet + 4));
         }
@@ -344,7 +345,7 @@ namespace Converter
         /// <summary>
         /// The runtime keeps registered facets until exit.
         /// </summary>
-        internal static unsafe void gio(std.locale.facet* facet)
+        internal static unsafe void _Facet_Register(std.locale.facet* facet)
         {
             lock (registeredFacets)
             {
@@ -352,22 +353,22 @@ namespace Converter
             }
         }
 
-        internal static void kuf(int kind)
+        internal static void _Lockit_ctor(int kind)
         {
             Monitor.Enter(runtimeLocks[kind]);
         }
 
-        internal static void kug(int kind)
+        internal static void _Lockit_dtor(int kind)
         {
             Monitor.Exit(runtimeLocks[kind]);
         }
 
-        internal static unsafe std.error_category* hks()
+        internal static unsafe std.error_category* iostream_category()
         {
             return (std.error_category*)iostreamCategory;
         }
 
-        internal static unsafe void fgr(std._Mutex* mutex)
+        internal static unsafe void _Mtxinit(std._Mutex* mutex)
         {
             *(int*)mutex = (int)GCHandle.ToIntPtr(GCHandle.Alloc(new object()));
         }

@@ -18,7 +18,7 @@ namespace Converter.Tests
         private static string Text(std.basic_string* text)
         {
             std._String_iterator data;
-            return new string(eoc(ena(text, &data)), 0, *(int*)((byte*)text + 16));
+            return new string(op_MemberSelection(begin(text, &data)), 0, *(int*)((byte*)text + 16));
         }
 
         [Fact]
@@ -33,23 +33,23 @@ namespace Converter.Tests
         public void String_GrowsInsertsShortensAndCopies()
         {
             std.basic_string text, copy;
-            dsg(&text, 3u, (sbyte)'a');
+            basic_string(&text, 3u, (sbyte)'a');
             fixed (byte* tail = Encoding.ASCII.GetBytes("bcdefghijklmnop\0"))
             {
-                emz(&text, (sbyte*)tail);
+                append(&text, (sbyte*)tail);
             }
             std.basic_string middle;
-            dsg(&middle, 2u, (sbyte)'-');
-            eoy(&text, 1u, &middle);
-            elu(&text);
-            dsg(&copy, 0u, 0);
-            kve(&copy, &text);
+            basic_string(&middle, 2u, (sbyte)'-');
+            insert(&text, 1u, &middle);
+            pop_back(&text);
+            basic_string(&copy, 0u, 0);
+            op_Assign(&copy, &text);
             Assert.Equal("a--aabcdefghijklmno", Text(&copy));
-            Assert.True(erw(&copy) >= 19u);
+            Assert.True(capacity(&copy) >= 19u);
             fixed (byte* same = Encoding.ASCII.GetBytes("a--aabcdefghijklmno\0"), prefix = Encoding.ASCII.GetBytes("a--aab\0"))
             {
-                Assert.True(dxz(&copy, (sbyte*)same));
-                Assert.False(dxz(&copy, (sbyte*)prefix));
+                Assert.True(op_Equality(&copy, (sbyte*)same));
+                Assert.False(op_Equality(&copy, (sbyte*)prefix));
             }
         }
 
@@ -57,17 +57,17 @@ namespace Converter.Tests
         public void StreamWithoutBuffer_IsBad_AndThrowsForMaskedState()
         {
             std.basic_ios stream;
-            epc(&stream, null, false);
-            Assert.Equal(4, ekx((std.ios_base*)&stream));
-            Assert.False(eky((std.ios_base*)&stream));
-            Assert.True(ekz((std.ios_base*)&stream));
-            elz(&stream, 2, false);
-            Assert.Equal(6, ekx((std.ios_base*)&stream));
-            enc(&stream, 0, false);
-            Assert.Equal(4, ekx((std.ios_base*)&stream));
+            init(&stream, null, false);
+            Assert.Equal(4, rdstate((std.ios_base*)&stream));
+            Assert.False(good((std.ios_base*)&stream));
+            Assert.True(fail((std.ios_base*)&stream));
+            setstate(&stream, 2, false);
+            Assert.Equal(6, rdstate((std.ios_base*)&stream));
+            clear(&stream, 0, false);
+            Assert.Equal(4, rdstate((std.ios_base*)&stream));
             std.basic_ios* masked = &stream;
             *(int*)((byte*)masked + 16) = 2;
-            Assert.Throws<IOException>(() => elz(masked, 2, false));
+            Assert.Throws<IOException>(() => setstate(masked, 2, false));
         }
 
         [Theory]
@@ -78,20 +78,20 @@ namespace Converter.Tests
             string path = Path.GetTempFileName();
             std.basic_filebuf buffer;
             *(_iobuf**)((byte*)&buffer + 84) = fopen(path, "w+");
-            sbyte* own = (sbyte*)hpj(64u);
-            Assert.True(emn(&buffer, buffered ? own : null, buffered ? 64L : 0L) == (std.basic_streambuf*)&buffer);
+            sbyte* own = (sbyte*)new_array(64u);
+            Assert.True(setbuf(&buffer, buffered ? own : null, buffered ? 64L : 0L) == (std.basic_streambuf*)&buffer);
             _iobuf* file = *(_iobuf**)((byte*)&buffer + 84);
-            Assert.True(elh((sbyte)'x', file) && elh((sbyte)'y', file));
+            Assert.True(_Fputc((sbyte)'x', file) && _Fputc((sbyte)'y', file));
             rewind(file);
             sbyte ch = 0;
-            Assert.True(elg(&ch, file) && ch == 'x');
-            Assert.True(eli(&ch, file));
-            Assert.True(elg(&ch, file) && ch == 'x');
-            Assert.True(elg(&ch, file) && ch == 'y');
-            Assert.False(elg(&ch, file));
-            Assert.True(enp(&buffer) == &buffer);
-            Assert.True(enp(&buffer) == null);
-            fqs(own);
+            Assert.True(_Fgetc(&ch, file) && ch == 'x');
+            Assert.True(_Ungetc(&ch, file));
+            Assert.True(_Fgetc(&ch, file) && ch == 'x');
+            Assert.True(_Fgetc(&ch, file) && ch == 'y');
+            Assert.False(_Fgetc(&ch, file));
+            Assert.True(close(&buffer) == &buffer);
+            Assert.True(close(&buffer) == null);
+            delete_array(own);
             Assert.Equal("xy", File.ReadAllText(path));
             File.Delete(path);
         }
@@ -99,28 +99,28 @@ namespace Converter.Tests
         [Fact]
         public void LocaleIdsAndCharInserter()
         {
-            std.locale locale;
-            dof(&locale);
-            Assert.Equal("C", new string(eke(&locale)));
+            std.locale classic;
+            locale(&classic);
+            Assert.Equal("C", new string(_C_str(&classic)));
             std.locale.id first, second;
             *(int*)&first = 0;
             *(int*)&second = 0;
-            uint id = ekc(&first);
-            Assert.NotEqual(id, ekc(&second));
-            Assert.Equal(id, ekc(&first));
+            uint id = op_Implicit(&first);
+            Assert.NotEqual(id, op_Implicit(&second));
+            Assert.Equal(id, op_Implicit(&first));
 
             std.basic_streambuf buffer;
             sbyte room;
             sbyte* begin = &room, next = &room;
             int count = 1;
-            epg(&buffer, &begin, &next, &count, &begin, &next, &count);
+            _Init(&buffer, &begin, &next, &count, &begin, &next, &count);
             std.ostreambuf_iterator inserter;
-            eoj(&inserter, &buffer);
-            eqt(&inserter, (sbyte)'z');
-            Assert.False(eok(&inserter));
+            ostreambuf_iterator(&inserter, &buffer);
+            op_Assign(&inserter, (sbyte)'z');
+            Assert.False(failed(&inserter));
             Assert.Equal((sbyte)'z', room);
-            eqt(&inserter, (sbyte)'w');
-            Assert.True(eok(&inserter));
+            op_Assign(&inserter, (sbyte)'w');
+            Assert.True(failed(&inserter));
         }
 
         [Fact]
@@ -131,13 +131,13 @@ namespace Converter.Tests
             {
                 for (int offset = 8; offset <= 20; offset = offset + (offset == 8 ? 8 : 4))
                 {
-                    sbyte* copy = esw((sbyte*)name, null, null);
+                    sbyte* copy = _Maklocstr((sbyte*)name, null, null);
                     Assert.Equal("C", new string(copy));
                     Assert.Equal(0, copy[1]);
                     *(sbyte**)((byte*)&blocks + offset) = copy;
                 }
             }
-            era(&blocks);
+            _Tidy(&blocks);
         }
     }
 }

@@ -27,7 +27,7 @@ internal partial class Module1
             pData = pData + 4;
             // Packs the bytes as byte3<<24 | byte2<<16 | byte1<<8 | byte0, the same packing
             // exq_find_histogram uses.
-            uint hashKey = ffc(((uint)((red << 8 | green) << 8 | blue) << 8 | alpha));
+            uint hashKey = exq_make_hash(((uint)((red << 8 | green) << 8 | blue) << 8 | alpha));
             byte** bucket = (byte**)pExq + hashKey;
             byte* histogram = *bucket;
             while (histogram != null && !(histogram[32] == alpha && histogram[33] == blue && histogram[34] == green && histogram[35] == red))

@@ -22,7 +22,7 @@ namespace Converter
             int height = image.Height;
             int count = width * height;
             byte* rgb = getCharImageBuffer(image);
-            byte* pixels = (byte*)hpj((uint)(count * 4));
+            byte* pixels = (byte*)new_array((uint)(count * 4));
             for (int n = 0; n < count; n++)
             {
                 pixels[n * 4] = rgb[n * 3];
@@ -36,14 +36,14 @@ namespace Converter
             exq_quantize_hq(pExq, NUMOFCOLOURS);
             byte* palette = stackalloc byte[NUMOFCOLOURS * 4];
             exq_get_palette(pExq, palette, NUMOFCOLOURS);
-            byte* indices = (byte*)hpj((uint)count);
+            byte* indices = (byte*)new_array((uint)count);
             if (args.Length == 2)
             {
                 int* buffer = getImageBuffer(image);
                 colour* colours = stackalloc colour[NUMOFCOLOURS];
                 for (int k = 0; k < NUMOFCOLOURS; k++)
                 {
-                    drs(colours + k, palette[k * 4], palette[k * 4 + 1], palette[k * 4 + 2]);
+                    colour(colours + k, palette[k * 4], palette[k * 4 + 1], palette[k * 4 + 2]);
                 }
                 // Shares of the error for the pixels right, below left, below and below right.
                 int* dx = stackalloc int[4] { 1, -1, 0, 1 };
@@ -77,7 +77,7 @@ namespace Converter
                         }
                     }
                 }
-                fqs(buffer);
+                delete_array(buffer);
             }
             else if (args[2] == "ordered")
             {
@@ -96,9 +96,9 @@ namespace Converter
             output.Save(args[1], ImageFormat.Png);
             Console.WriteLine("{0} colours, mean error {1}", NUMOFCOLOURS, exq_get_mean_error(pExq));
             exq_free(pExq);
-            fqs(rgb);
-            fqs(pixels);
-            fqs(indices);
+            delete_array(rgb);
+            delete_array(pixels);
+            delete_array(indices);
             return 0;
         }
     }

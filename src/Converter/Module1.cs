@@ -8,7 +8,7 @@ namespace Converter
     partial class Module1
     {
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool dxz(std.basic_string* _Left, sbyte* _Right)
+        internal static unsafe bool op_Equality(std.basic_string* _Left, sbyte* _Right)
         {
             sbyte* cursor = _Right;
             if ((int)(*_Right) != 0)
@@ -19,10 +19,10 @@ namespace Converter
                 } while ((int)(*cursor) != 0);
             }
 
-            // The length excludes the terminator, and an empty string gives 0. dsm returning 0
+            // The length excludes the terminator, and an empty string gives 0. compare returning 0
             // makes this true.
             int length = (int)(cursor - _Right);
-            return (byte)(((int)(dsm(_Left, 0u, (uint)(*(int*)((nint)(void*)_Left + 16)), _Right, (uint)length)) == 0 ? 1 : 0)) != 0;
+            return (byte)(((int)(compare(_Left, 0u, (uint)(*(int*)((nint)(void*)_Left + 16)), _Right, (uint)length)) == 0 ? 1 : 0)) != 0;
         }
 
         internal static unsafe std.allocator<sbyte>* dya(std.allocator<sbyte>* _Arg)
@@ -36,7 +36,7 @@ namespace Converter
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool dyc(std.allocator<sbyte>* _Left, std.allocator<sbyte>* _Right)
+        internal static unsafe bool op_Inequality(std.allocator<sbyte>* _Left, std.allocator<sbyte>* _Right)
         {
             return false;
         }
@@ -57,7 +57,7 @@ namespace Converter
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool dym(std.allocator<sbyte>* left, std.allocator<sbyte>* right)
+        internal static unsafe bool op_Equality(std.allocator<sbyte>* left, std.allocator<sbyte>* right)
         {
             return true;
         }
@@ -97,9 +97,9 @@ namespace Converter
             bbs = vc_attributes.AccessType.ReadWrite;
         }
 
-        internal static unsafe std._Mutex* eji(std._Mutex* mutex)
+        internal static unsafe std._Mutex* _Mutex(std._Mutex* mutex)
         {
-            fgr(mutex);
+            _Mtxinit(mutex);
             return mutex;
         }
 
@@ -113,7 +113,7 @@ namespace Converter
             bbo = bar;
         }
 
-        internal static unsafe void ejl(std._Bool_struct* self)
+        internal static unsafe void _Bool_struct(std._Bool_struct* self)
         { }
 
         internal static unsafe void* @new(uint _Size, void* _Where)
@@ -124,7 +124,7 @@ namespace Converter
         internal static unsafe void delete(void* _Ptr, void* _Where)
         { }
 
-        internal static unsafe int ejm(int* _Meta)
+        internal static unsafe int not_eof(int* _Meta)
         {
             int value = *(int*)_Meta;
             int result;
@@ -140,15 +140,15 @@ namespace Converter
             return result;
         }
 
-        internal static unsafe void ejn(std._Iterator_base0* self, void* _Container)
+        internal static unsafe void _Adopt(std._Iterator_base0* self, void* _Container)
         { }
 
-        internal static unsafe lconv* ejy(std._Locinfo* self)
+        internal static unsafe lconv* _Getlconv(std._Locinfo* self)
         {
             return localeconv();
         }
 
-        internal static unsafe std.locale.id* ekb(std.locale.id* id, uint _Val)
+        internal static unsafe std.locale.id* id(std.locale.id* id, uint _Val)
         {
             *(int*)id = (int)_Val;
             return id;
@@ -158,7 +158,7 @@ namespace Converter
         /// An id of 0 means not yet assigned. The first check lets later calls skip the lock
         /// entirely.
         /// </summary>
-        internal static unsafe uint ekc(std.locale.id* id)
+        internal static unsafe uint op_Implicit(std.locale.id* id)
         {
             if (*(int*)id == 0)
             {
@@ -169,51 +169,51 @@ namespace Converter
                 try
                 {
                     RuntimeHelpers.PrepareConstrainedRegions();
-                    // kuf runs inside a finally block, so nothing can interrupt between it and
-                    // setting locked. The outer finally then calls kug only when kuf actually
-                    // completed.
+                    // _Lockit_ctor runs inside a finally block, so nothing can interrupt between it
+                    // and setting locked. The outer finally then calls _Lockit_dtor only when
+                    // _Lockit_ctor actually completed.
                     try
                     {
                     }
                     finally
                     {
-                        kuf(lockKind);
+                        _Lockit_ctor(lockKind);
                         locked = true;
                     }
                     // This second check under the lock stops two threads that both saw 0 from each
                     // assigning a different value.
                     if (*(int*)id == 0)
                     {
-                        // bvv is incremented before it is stored, so each assignment takes a value
-                        // no earlier id has received.
-                        bvv = bvv + 1;
-                        *(int*)id = bvv;
+                        // _Id_cnt is incremented before it is stored, so each assignment takes a
+                        // value no earlier id has received.
+                        _Id_cnt = _Id_cnt + 1;
+                        *(int*)id = _Id_cnt;
                     }
                 }
                 finally
                 {
                     if (locked)
                     {
-                        kug(lockKind);
+                        _Lockit_dtor(lockKind);
                     }
                 }
             }
             return (uint)(*(int*)id);
         }
 
-        internal static unsafe void ekd(std.locale.facet* facet)
+        internal static unsafe void _Register(std.locale.facet* facet)
         {
-            gio(facet);
+            _Facet_Register(facet);
         }
 
-        internal static unsafe std.locale* dof(std.locale* locale)
+        internal static unsafe std.locale* locale(std.locale* locale)
         {
-            *(int*)locale = gje();
-            dnz((std.locale.facet*)gir());
+            *(int*)locale = _Init();
+            _Incref((std.locale.facet*)_Getgloballocale());
             return locale;
         }
 
-        internal static unsafe sbyte* eke(std.locale* locale)
+        internal static unsafe sbyte* _C_str(std.locale* locale)
         {
             uint pointerValue;
             std._Yarn* name = (std._Yarn*)(*(int*)locale + 24);
@@ -232,16 +232,16 @@ namespace Converter
             return (sbyte*)result;
         }
 
-        internal static unsafe std.error_code* ekn(std.error_code* code, int _Val, std.error_category* _Cat)
+        internal static unsafe std.error_code* error_code(std.error_code* code, int _Val, std.error_category* _Cat)
         {
             *(int*)code = _Val;
             *(int*)((nint)(void*)code + 4) = (int)_Cat;
             return code;
         }
 
-        internal static unsafe std.error_code* eko(std.error_code* code, std.io_errc.io_errc _Errno)
+        internal static unsafe std.error_code* make_error_code(std.error_code* code, std.io_errc.io_errc _Errno)
         {
-            std.error_category* category = hks();
+            std.error_category* category = iostream_category();
             *(int*)code = (int)_Errno;
             *(int*)((nint)(void*)code + 4) = (int)category;
             return code;
@@ -253,24 +253,24 @@ namespace Converter
         /// <summary>
         /// Forwards with _Reraise set to false.
         /// </summary>
-        internal static unsafe void ekq(std.ios_base* ios, int _State)
+        internal static unsafe void clear(std.ios_base* ios, int _State)
         {
-            ekq(ios, _State, false);
+            clear(ios, _State, false);
         }
 
-        internal static unsafe int ekx(std.ios_base* ios)
+        internal static unsafe int rdstate(std.ios_base* ios)
         {
             return *(int*)((nint)(void*)ios + 12);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool eky(std.ios_base* ios)
+        internal static unsafe bool good(std.ios_base* ios)
         {
             return (byte)(((int)(*(int*)((nint)(void*)ios + 12)) == 0 ? 1 : 0)) != 0;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool ekz(std.ios_base* ios)
+        internal static unsafe bool fail(std.ios_base* ios)
         {
             int failed;
             // Mask 6 covers the 2 and 4 bits, so a state of 1 on its own does not make this return
@@ -286,17 +286,17 @@ namespace Converter
             return (byte)(failed) != 0;
         }
 
-        internal static unsafe int ela(std.ios_base* ios)
+        internal static unsafe int flags(std.ios_base* ios)
         {
             return *(int*)((nint)(void*)ios + 20);
         }
 
-        internal static unsafe long elb(std.ios_base* ios)
+        internal static unsafe long precision(std.ios_base* ios)
         {
             return *(long*)((nint)(void*)ios + 24);
         }
 
-        internal static unsafe long elc(std.ios_base* ios)
+        internal static unsafe long width(std.ios_base* ios)
         {
             return *(long*)((nint)(void*)ios + 32);
         }
@@ -304,7 +304,7 @@ namespace Converter
         /// <summary>
         /// Returns the previous width, so a caller can restore it later.
         /// </summary>
-        internal static unsafe long elc(std.ios_base* ios, long _Newwidth)
+        internal static unsafe long width(std.ios_base* ios, long _Newwidth)
         {
             long oldWidth = *(long*)((nint)(void*)ios + 32);
             *(long*)((nint)(void*)ios + 32) = _Newwidth;
@@ -312,10 +312,10 @@ namespace Converter
         }
 
         /// <summary>
-        /// Offset 24 is what elb returns and offset 32 is what elc returns and swaps, so these
-        /// lines set their starting values, 6 and 0.
+        /// Offset 24 is what precision returns and offset 32 is what width returns and swaps, so
+        /// these lines set their starting values, 6 and 0.
         /// </summary>
-        internal static unsafe void elf(std.ios_base* ios)
+        internal static unsafe void _Init(std.ios_base* ios)
         {
             *(int*)((nint)(void*)ios + 48) = 0;
             *(int*)((nint)(void*)ios + 8) = 0;
@@ -325,15 +325,15 @@ namespace Converter
             *(long*)((nint)(void*)ios + 32) = 0L;
             *(int*)((nint)(void*)ios + 40) = 0;
             *(int*)((nint)(void*)ios + 44) = 0;
-            ekq(ios, 0, false);
+            clear(ios, 0, false);
             std.locale* allocated = (std.locale*)@new(4u);
             std.locale* localePointer;
             // If the allocation returns null, the locale slot at offset 48 is left null and no
             // locale is built.
             if (allocated != null)
             {
-                *(int*)allocated = gje();
-                dnz((std.locale.facet*)gir());
+                *(int*)allocated = _Init();
+                _Incref((std.locale.facet*)_Getgloballocale());
                 localePointer = allocated;
             }
             else
@@ -344,7 +344,7 @@ namespace Converter
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool elg(sbyte* _Byte, _iobuf* _File)
+        internal static unsafe bool _Fgetc(sbyte* _Byte, _iobuf* _File)
         {
             // At end of file or on error, *_Byte is left unchanged and false is returned.
             int ch = fgetc(_File);
@@ -357,7 +357,7 @@ namespace Converter
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool elh(sbyte _Byte, _iobuf* _File)
+        internal static unsafe bool _Fputc(sbyte _Byte, _iobuf* _File)
         {
             int written;
             if (fputc(_Byte, _File) == -1)
@@ -372,7 +372,7 @@ namespace Converter
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool eli(sbyte* _Byte, _iobuf* _File)
+        internal static unsafe bool _Ungetc(sbyte* _Byte, _iobuf* _File)
         {
             int pushedBack;
             // The cast to byte turns a char such as -1 into 255, so it is not passed as EOF, which
@@ -388,14 +388,14 @@ namespace Converter
             return (byte)(pushedBack) != 0;
         }
 
-        internal static unsafe xy* elj(xy* point, int x, int y)
+        internal static unsafe xy* xy(xy* point, int x, int y)
         {
             *(int*)point = x;
             *(int*)((nint)(void*)point + 4) = y;
             return point;
         }
 
-        internal static unsafe colour* drs(colour* col, int r, int g, int b)
+        internal static unsafe colour* colour(colour* col, int r, int g, int b)
         {
             *(int*)col = r;
             *(int*)((nint)(void*)col + 4) = g;
@@ -490,7 +490,7 @@ namespace Converter
             {
                 byteCount = uint.MaxValue;
             }
-            buffer = (int*)hpj(byteCount);
+            buffer = (int*)new_array(byteCount);
             row = 0;
             // A zero height or width skips the loops, and the buffer comes back with nothing
             // written into it.
@@ -550,7 +550,7 @@ namespace Converter
             width = imageSize.Width;
             size = image.Size;
             height = size.Height;
-            buffer = (byte*)hpj((uint)(height * width * 3));
+            buffer = (byte*)new_array((uint)(height * width * 3));
             row = 0;
             if (0 < height)
             {
@@ -583,17 +583,17 @@ namespace Converter
             return buffer;
         }
 
-        internal static unsafe std.basic_string* kve(std.basic_string* self, std.basic_string* _Right)
+        internal static unsafe std.basic_string* op_Assign(std.basic_string* self, std.basic_string* _Right)
         {
-            return dvq(self, _Right);
+            return assign(self, _Right);
         }
 
-        internal static unsafe void elu(std.basic_string* self)
+        internal static unsafe void pop_back(std.basic_string* self)
         {
-            dxi(self, (uint)(*(int*)((nint)(void*)self + 16) - 1), uint.MaxValue);
+            erase(self, (uint)(*(int*)((nint)(void*)self + 16) - 1), uint.MaxValue);
         }
 
-        internal static unsafe std._Yarn* dsn(std._Yarn* self)
+        internal static unsafe std._Yarn* _Yarn(std._Yarn* self)
         {
             *(int*)self = 0;
             *(sbyte*)((nint)(void*)self + 4) = 0;
@@ -602,9 +602,9 @@ namespace Converter
 
         /// <summary>
         /// A zero _State leaves the stream untouched. Otherwise the new bits are ORed into the
-        /// current state, while enc below replaces the state outright.
+        /// current state, while clear below replaces the state outright.
         /// </summary>
-        internal static unsafe void elz(std.basic_ios* self, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
+        internal static unsafe void setstate(std.basic_ios* self, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
         {
             if (_State != 0)
             {
@@ -619,16 +619,16 @@ namespace Converter
                 {
                     state = combined;
                 }
-                ekq((std.ios_base*)self, state, _Reraise);
+                clear((std.ios_base*)self, state, _Reraise);
             }
         }
 
-        internal static unsafe std.basic_streambuf* ema(std.basic_ios* self)
+        internal static unsafe std.basic_streambuf* rdbuf(std.basic_ios* self)
         {
             return (std.basic_streambuf*)(*(int*)((nint)(void*)self + 56));
         }
 
-        internal static unsafe void emf(std.basic_filebuf* self)
+        internal static unsafe void _Lock(std.basic_filebuf* self)
         {
             _iobuf* file = (_iobuf*)(*(int*)((nint)(void*)self + 84));
             if (file != null)
@@ -637,7 +637,7 @@ namespace Converter
             }
         }
 
-        internal static unsafe void emg(std.basic_filebuf* self)
+        internal static unsafe void _Unlock(std.basic_filebuf* self)
         {
             _iobuf* file = (_iobuf*)(*(int*)((nint)(void*)self + 84));
             if (file != null)
@@ -650,7 +650,7 @@ namespace Converter
         /// Only a null buffer together with a zero count selects mode 4; every other pair selects
         /// mode 0.
         /// </summary>
-        internal static unsafe std.basic_streambuf* emn(std.basic_filebuf* self, sbyte* _Buffer, long _Count)
+        internal static unsafe std.basic_streambuf* setbuf(std.basic_filebuf* self, sbyte* _Buffer, long _Count)
         {
             int mode;
             _iobuf* file = (_iobuf*)(*(int*)((nint)(void*)self + 84));
@@ -667,32 +667,32 @@ namespace Converter
                 // If setvbuf fails, the object is left as it was and null is returned.
                 if (setvbuf(file, _Buffer, mode, (uint)_Count) == 0)
                 {
-                    enq(self, file, std.basic_filebuf._Initfl._Openfl);
+                    _Init(self, file, std.basic_filebuf._Initfl._Openfl);
                     return (std.basic_streambuf*)self;
                 }
             }
             return null;
         }
 
-        internal static unsafe uint emu(std.list* self)
+        internal static unsafe uint size(std.list* self)
         {
             return (uint)(*(int*)((nint)(void*)self + 4));
         }
 
         /// <summary>
         /// Capacity 15 with size 0 and a leading zero byte puts the string in inline mode before
-        /// dvq fills it.
+        /// assign fills it.
         /// </summary>
-        internal static unsafe std.basic_string* dsg(std.basic_string* self, uint _Count, sbyte _Ch)
+        internal static unsafe std.basic_string* basic_string(std.basic_string* self, uint _Count, sbyte _Ch)
         {
             *(int*)((nint)(void*)self + 20) = 15;
             *(int*)((nint)(void*)self + 16) = 0;
             *(sbyte*)self = 0;
-            dvq(self, _Count, _Ch);
+            assign(self, _Count, _Ch);
             return self;
         }
 
-        internal static unsafe std._String_iterator* ena(std.basic_string* self, std._String_iterator* result)
+        internal static unsafe std._String_iterator* begin(std.basic_string* self, std._String_iterator* result)
         {
             sbyte* data;
             // A capacity of 16 or more means the text lives in a separate block pointed to from
@@ -709,7 +709,7 @@ namespace Converter
             return result;
         }
 
-        internal static unsafe void enc(std.basic_ios* self, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
+        internal static unsafe void clear(std.basic_ios* self, int _State, [MarshalAs(UnmanagedType.U1)] bool _Reraise)
         {
             int state;
             if (*(int*)((nint)(void*)self + 56) == 0)
@@ -720,19 +720,19 @@ namespace Converter
             {
                 state = _State;
             }
-            ekq((std.ios_base*)self, state, _Reraise);
+            clear((std.ios_base*)self, state, _Reraise);
         }
 
-        internal static unsafe sbyte end(std.basic_ios* self)
+        internal static unsafe sbyte fill(std.basic_ios* self)
         {
             return *(sbyte*)((nint)(void*)self + 64);
         }
 
         /// <summary>
-        /// The result turns null when no file is held, when enr fails or when fclose fails. enr
-        /// failing does not stop the fclose call.
+        /// The result turns null when no file is held, when _Endwrite fails or when fclose fails.
+        /// _Endwrite failing does not stop the fclose call.
         /// </summary>
-        internal static unsafe std.basic_filebuf* enp(std.basic_filebuf* self)
+        internal static unsafe std.basic_filebuf* close(std.basic_filebuf* self)
         {
             std.basic_filebuf* result = self;
             if (*(int*)((nint)(void*)self + 84) == 0)
@@ -741,7 +741,7 @@ namespace Converter
             }
             else
             {
-                if (!enr(self))
+                if (!_Endwrite(self))
                 {
                     result = null;
                 }
@@ -752,14 +752,14 @@ namespace Converter
             }
             *(sbyte*)((nint)(void*)self + 80) = 0;
             *(sbyte*)((nint)(void*)self + 73) = 0;
-            epg((std.basic_streambuf*)self);
+            _Init((std.basic_streambuf*)self);
             *(int*)((nint)(void*)self + 84) = 0;
-            *(int*)((nint)(void*)self + 76) = beg;
+            *(int*)((nint)(void*)self + 76) = _Stinit;
             *(int*)((nint)(void*)self + 68) = 0;
             return result;
         }
 
-        internal static unsafe void enq(std.basic_filebuf* self, _iobuf* _File, std.basic_filebuf._Initfl _Which)
+        internal static unsafe void _Init(std.basic_filebuf* self, _iobuf* _File, std.basic_filebuf._Initfl _Which)
         {
             _iobuf* countPointer;
             sbyte** basePointer;
@@ -768,8 +768,8 @@ namespace Converter
             int isOpened = _Which == std.basic_filebuf._Initfl._Openfl ? 1 : 0;
             *(sbyte*)((nint)(void*)self + 80) = (sbyte)isOpened;
             *(sbyte*)((nint)(void*)self + 73) = 0;
-            epg((std.basic_streambuf*)self);
-            // With a null file, the six area pointers keep whatever epg has just set.
+            _Init((std.basic_streambuf*)self);
+            // With a null file, the six area pointers keep whatever _Init has just set.
             if (_File != null)
             {
                 // The get and put slots are both pointed at the same addresses inside the FILE
@@ -784,11 +784,11 @@ namespace Converter
                 *(int*)((nint)(void*)self + 52) = (int)countPointer;
             }
             *(int*)((nint)(void*)self + 84) = (int)_File;
-            *(int*)((nint)(void*)self + 76) = beg;
+            *(int*)((nint)(void*)self + 76) = _Stinit;
             *(int*)((nint)(void*)self + 68) = 0;
         }
 
-        internal static unsafe std._List_iterator* enw(std.list* self, std._List_iterator* result)
+        internal static unsafe std._List_iterator* end(std.list* self, std._List_iterator* result)
         {
             *(int*)result = *(int*)self;
             return result;
@@ -799,23 +799,23 @@ namespace Converter
             delete((void*)(*(int*)self));
         }
 
-        internal static unsafe std.allocator<xy>* eob(std.allocator<xy>* self)
+        internal static unsafe std.allocator<xy>* allocator(std.allocator<xy>* self)
         {
             return self;
         }
 
         [SpecialName]
-        internal static unsafe std.allocator<xy>* eob(std.allocator<xy>* self, std.allocator<xy>* other)
+        internal static unsafe std.allocator<xy>* allocator(std.allocator<xy>* self, std.allocator<xy>* other)
         {
             return self;
         }
 
-        internal static unsafe sbyte* eoc(std._String_iterator* self)
+        internal static unsafe sbyte* op_MemberSelection(std._String_iterator* self)
         {
             return (sbyte*)(*(int*)self);
         }
 
-        internal static unsafe std.ostreambuf_iterator* eoj(std.ostreambuf_iterator* self, std.basic_streambuf* _Sb)
+        internal static unsafe std.ostreambuf_iterator* ostreambuf_iterator(std.ostreambuf_iterator* self, std.basic_streambuf* _Sb)
         {
             *(sbyte*)self = 0;
             *(int*)((nint)(void*)self + 4) = (int)_Sb;
@@ -823,12 +823,12 @@ namespace Converter
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        internal static unsafe bool eok(std.ostreambuf_iterator* self)
+        internal static unsafe bool failed(std.ostreambuf_iterator* self)
         {
             return *(byte*)self != 0;
         }
 
-        internal static unsafe std.fpos* dwz(std.fpos* self, int _State, long _Fileposition)
+        internal static unsafe std.fpos* fpos(std.fpos* self, int _State, long _Fileposition)
         {
             *(long*)self = 0L;
             *(long*)((nint)(void*)self + 8) = _Fileposition;
@@ -836,42 +836,42 @@ namespace Converter
             return self;
         }
 
-        internal static unsafe int eol(std.fpos* self)
+        internal static unsafe int state(std.fpos* self)
         {
             return *(int*)((nint)(void*)self + 16);
         }
 
-        internal static unsafe long eom(std.fpos* self)
+        internal static unsafe long seekpos(std.fpos* self)
         {
             return *(long*)((nint)(void*)self + 8);
         }
 
-        internal static unsafe long eon(std.fpos* self)
+        internal static unsafe long op_Implicit(std.fpos* self)
         {
             return (int)(*(long*)((nint)(void*)self + 8)) + *(long*)self;
         }
 
-        internal static unsafe int eor(std.codecvt* self, int* _State, sbyte* _First1, sbyte* _Last1, sbyte** _Mid1, sbyte* _First2, sbyte* _Last2, sbyte** _Mid2)
+        internal static unsafe int do_in(std.codecvt* self, int* _State, sbyte* _First1, sbyte* _Last1, sbyte** _Mid1, sbyte* _First2, sbyte* _Last2, sbyte** _Mid2)
         {
             *_Mid1 = _First1;
             *_Mid2 = _First2;
             return 3;
         }
 
-        internal static unsafe int eos(std.codecvt* self, int* _State, sbyte* _First1, sbyte* _Last1, sbyte** _Mid1, sbyte* _First2, sbyte* _Last2, sbyte** _Mid2)
+        internal static unsafe int do_out(std.codecvt* self, int* _State, sbyte* _First1, sbyte* _Last1, sbyte** _Mid1, sbyte* _First2, sbyte* _Last2, sbyte** _Mid2)
         {
             *_Mid1 = _First1;
             *_Mid2 = _First2;
             return 3;
         }
 
-        internal static unsafe int eot(std.codecvt* self, int* _State, sbyte* _First2, sbyte* _Last2, sbyte** _Mid2)
+        internal static unsafe int do_unshift(std.codecvt* self, int* _State, sbyte* _First2, sbyte* _Last2, sbyte** _Mid2)
         {
             *_Mid2 = _First2;
             return 3;
         }
 
-        internal static unsafe int eou(std.codecvt* self, int* _State, sbyte* _First1, sbyte* _Last1, uint _Count)
+        internal static unsafe int do_length(std.codecvt* self, int* _State, sbyte* _First1, sbyte* _Last1, uint _Count)
         {
             // Returns the smaller of _Count and the bytes between _First1 and _Last1.
             int available = (int)(_Last1 - _First1);
@@ -887,41 +887,42 @@ namespace Converter
             return (int)count;
         }
 
-        internal static unsafe xy* eov(std._List_iterator* self)
+        internal static unsafe xy* op_MemberSelection(std._List_iterator* self)
         {
             return (xy*)(*(int*)self + 8);
         }
 
-        internal static unsafe std.basic_ostream* epb(std.basic_ios* self)
+        internal static unsafe std.basic_ostream* tie(std.basic_ios* self)
         {
             return (std.basic_ostream*)(*(int*)((nint)(void*)self + 60));
         }
 
         /// <summary>
-        /// Offset 56 is read as the buffer pointer by ema, elz and enc, and offset 60 by epb.
+        /// Offset 56 is read as the buffer pointer by rdbuf, setstate and clear, and offset 60 by
+        /// tie.
         /// </summary>
-        internal static unsafe void epc(std.basic_ios* self, std.basic_streambuf* _Strbuf, [MarshalAs(UnmanagedType.U1)] bool _Isstd)
+        internal static unsafe void init(std.basic_ios* self, std.basic_streambuf* _Strbuf, [MarshalAs(UnmanagedType.U1)] bool _Isstd)
         {
-            elf((std.ios_base*)self);
+            _Init((std.ios_base*)self);
             *(int*)((nint)(void*)self + 56) = (int)_Strbuf;
             *(int*)((nint)(void*)self + 60) = 0;
-            *(sbyte*)((nint)(void*)self + 64) = eqn(self, 32);
+            *(sbyte*)((nint)(void*)self + 64) = widen(self, 32);
             // Attaching a null buffer at once puts bit 4 into the state.
             if (*(int*)((nint)(void*)self + 56) == 0)
             {
                 int state = *(int*)((nint)(void*)self + 12) | 4;
-                ekq((std.ios_base*)self, state, false);
+                clear((std.ios_base*)self, state, false);
             }
             if (_Isstd)
             {
-                fuf((std.ios_base*)self);
+                _Addstd((std.ios_base*)self);
             }
         }
 
         /// <summary>
         /// Get-area pointers go to offsets 16, 32 and 48, and put-area pointers to 20, 36 and 52.
         /// </summary>
-        internal static unsafe void epg(std.basic_streambuf* self, sbyte** _Gf, sbyte** _Gn, int* _Gc, sbyte** _Pf, sbyte** _Pn, int* _Pc)
+        internal static unsafe void _Init(std.basic_streambuf* self, sbyte** _Gf, sbyte** _Gn, int* _Gc, sbyte** _Pf, sbyte** _Pn, int* _Pc)
         {
             *(int*)((nint)(void*)self + 16) = (int)_Gf;
             *(int*)((nint)(void*)self + 20) = (int)_Pf;
@@ -931,33 +932,33 @@ namespace Converter
             *(int*)((nint)(void*)self + 52) = (int)_Pc;
         }
 
-        internal static unsafe std._List_nod._Node** epj(std._List_nod._Node* _Pnode)
+        internal static unsafe std._List_nod._Node** _Nextnode(std._List_nod._Node* _Pnode)
         {
             return (std._List_nod._Node**)_Pnode;
         }
 
-        internal static unsafe std._List_nod._Node** epk(std._List_nod._Node* _Pnode)
+        internal static unsafe std._List_nod._Node** _Prevnode(std._List_nod._Node* _Pnode)
         {
             return (std._List_nod._Node**)((nint)(void*)_Pnode + 4);
         }
 
-        internal static unsafe std._List_nod* epl(std._List_nod* self, std.allocator<xy>* _Al)
+        internal static unsafe std._List_nod* _List_nod(std._List_nod* self, std.allocator<xy>* _Al)
         {
             return self;
         }
 
-        internal static unsafe void epm(std.allocator<std._List_nod._Node>* self, std._List_nod._Node* _Ptr, uint _Count)
+        internal static unsafe void deallocate(std.allocator<std._List_nod._Node>* self, std._List_nod._Node* _Ptr, uint _Count)
         {
             delete((void*)_Ptr);
         }
 
-        internal static unsafe std._String_iterator* epo(std._String_iterator* self, sbyte* _Parg, std._Container_base0* _Pstring)
+        internal static unsafe std._String_iterator* _String_iterator(std._String_iterator* self, sbyte* _Parg, std._Container_base0* _Pstring)
         {
             *(int*)self = (int)_Parg;
             return self;
         }
 
-        internal static unsafe sbyte* epp(std._String_const_iterator* self)
+        internal static unsafe sbyte* op_MemberSelection(std._String_const_iterator* self)
         {
             return (sbyte*)(*(int*)self);
         }
@@ -966,7 +967,7 @@ namespace Converter
         /// Builds a printf format of the form %[+][#].*[spec]conv. For example, flags 32|8192 with
         /// spec 'L' give "%+.*Lf". _Fmt needs room for 8 chars including the terminator.
         /// </summary>
-        internal static unsafe sbyte* eps(std.num_put* self, sbyte* _Fmt, sbyte _Spec, int _Flags)
+        internal static unsafe sbyte* _Ffmt(std.num_put* self, sbyte* _Fmt, sbyte _Spec, int _Flags)
         {
             *_Fmt = (sbyte)'%';
             sbyte* cursor = _Fmt + 1;
@@ -1018,7 +1019,7 @@ namespace Converter
         /// Builds an integer printf format. For example, spec "ld" with flags 32 gives "%+ld". At
         /// most 8 chars are written, including the terminator.
         /// </summary>
-        internal static unsafe sbyte* epu(std.num_put* self, sbyte* _Fmt, sbyte* _Spec, int _Flags)
+        internal static unsafe sbyte* _Ifmt(std.num_put* self, sbyte* _Fmt, sbyte* _Spec, int _Flags)
         {
             *_Fmt = (sbyte)'%';
             sbyte* cursor = _Fmt + 1;
@@ -1071,48 +1072,48 @@ namespace Converter
             return _Fmt;
         }
 
-        internal static unsafe std._List_iterator* epz(std._List_iterator* self, std._List_nod._Node* _Pnode, std._List_val* _Plist)
+        internal static unsafe std._List_iterator* _List_iterator(std._List_iterator* self, std._List_nod._Node* _Pnode, std._List_val* _Plist)
         {
             *(int*)self = (int)_Pnode;
             return self;
         }
 
-        internal static unsafe xy* eqa(std._List_const_iterator* self)
+        internal static unsafe xy* op_MemberSelection(std._List_const_iterator* self)
         {
             return (xy*)(*(int*)self + 8);
         }
 
-        internal static unsafe std._List_nod._Node* eqc(std._List_unchecked_const_iterator* self)
+        internal static unsafe std._List_nod._Node* _Mynode(std._List_unchecked_const_iterator* self)
         {
             return (std._List_nod._Node*)(*(int*)self);
         }
 
-        internal static unsafe sbyte eqg(std.numpunct* self)
+        internal static unsafe sbyte do_decimal_point(std.numpunct* self)
         {
             return *(sbyte*)((nint)(void*)self + 12);
         }
 
-        internal static unsafe sbyte eqh(std.numpunct* self)
+        internal static unsafe sbyte do_thousands_sep(std.numpunct* self)
         {
             return *(sbyte*)((nint)(void*)self + 13);
         }
 
-        internal static unsafe xy* eqp(std._List_nod._Node* _Pnode)
+        internal static unsafe xy* _Myval(std._List_nod._Node* _Pnode)
         {
             return (xy*)((nint)(void*)_Pnode + 8);
         }
 
-        internal static unsafe std._String_const_iterator* eqq(std._String_const_iterator* self, sbyte* _Parg, std._Container_base0* _Pstring)
+        internal static unsafe std._String_const_iterator* _String_const_iterator(std._String_const_iterator* self, sbyte* _Parg, std._Container_base0* _Pstring)
         {
             *(int*)self = (int)_Parg;
             return self;
         }
 
-        internal static unsafe std.ostreambuf_iterator* eqt(std.ostreambuf_iterator* self, sbyte _Right)
+        internal static unsafe std.ostreambuf_iterator* op_Assign(std.ostreambuf_iterator* self, sbyte _Right)
         {
             std.basic_streambuf* buffer = (std.basic_streambuf*)(*(int*)((nint)(void*)self + 4));
-            // A missing buffer and a failed write both set the flag byte that eok reads.
-            if (buffer == null || eng(buffer, _Right) == -1)
+            // A missing buffer and a failed write both set the flag byte that failed reads.
+            if (buffer == null || sputc(buffer, _Right) == -1)
             {
                 *(sbyte*)self = 1;
             }
@@ -1129,20 +1130,20 @@ namespace Converter
             return self;
         }
 
-        internal static unsafe std._List_const_iterator* eqw(std._List_const_iterator* self, std._List_nod._Node* _Pnode, std._List_val* _Plist)
+        internal static unsafe std._List_const_iterator* _List_const_iterator(std._List_const_iterator* self, std._List_nod._Node* _Pnode, std._List_val* _Plist)
         {
             *(int*)self = (int)_Pnode;
             return self;
         }
 
-        internal static unsafe void era(std.numpunct* self)
+        internal static unsafe void _Tidy(std.numpunct* self)
         {
-            fqs((void*)(*(int*)((nint)(void*)self + 8)));
-            fqs((void*)(*(int*)((nint)(void*)self + 16)));
-            fqs((void*)(*(int*)((nint)(void*)self + 20)));
+            delete_array((void*)(*(int*)((nint)(void*)self + 8)));
+            delete_array((void*)(*(int*)((nint)(void*)self + 16)));
+            delete_array((void*)(*(int*)((nint)(void*)self + 20)));
         }
 
-        internal static unsafe std._List_unchecked_const_iterator* erb(std._List_unchecked_const_iterator* self, std._List_nod._Node* _Pnode, std._List_val* _Plist)
+        internal static unsafe std._List_unchecked_const_iterator* _List_unchecked_const_iterator(std._List_unchecked_const_iterator* self, std._List_nod._Node* _Pnode, std._List_val* _Plist)
         {
             *(int*)self = (int)_Pnode;
             return self;
@@ -1153,25 +1154,25 @@ namespace Converter
             return _Arg;
         }
 
-        internal static unsafe void ern(std.allocator<std._List_nod._Node>* _Alval, std._List_nod._Node* _Pdest)
+        internal static unsafe void _Dest_val(std.allocator<std._List_nod._Node>* _Alval, std._List_nod._Node* _Pdest)
         { }
 
-        internal static unsafe std.allocator<std._List_nod._Node>* erp(std.allocator<std._List_nod._Node>* self, std.allocator<xy>* other)
+        internal static unsafe std.allocator<std._List_nod._Node>* allocator(std.allocator<std._List_nod._Node>* self, std.allocator<xy>* other)
         {
             return self;
         }
 
-        internal static unsafe sbyte erv(sbyte _Byte, sbyte* _Dummy, _Cvtvec* _Cvt)
+        internal static unsafe sbyte _Maklocchr(sbyte _Byte, sbyte* _Dummy, _Cvtvec* _Cvt)
         {
             return _Byte;
         }
 
-        internal static unsafe std.basic_string* emz(std.basic_string* self, std.basic_string* _Right)
+        internal static unsafe std.basic_string* append(std.basic_string* self, std.basic_string* _Right)
         {
-            return emz(self, _Right, 0u, uint.MaxValue);
+            return append(self, _Right, 0u, uint.MaxValue);
         }
 
-        internal static unsafe std.basic_string* emz(std.basic_string* self, sbyte* _Ptr)
+        internal static unsafe std.basic_string* append(std.basic_string* self, sbyte* _Ptr)
         {
             sbyte* cursor = _Ptr;
             if (*_Ptr != 0)
@@ -1183,33 +1184,33 @@ namespace Converter
             }
             // The length is counted up to the terminator and excludes it.
             int length = (int)(cursor - _Ptr);
-            return emz(self, _Ptr, (uint)length);
+            return append(self, _Ptr, (uint)length);
         }
 
-        internal static unsafe std.basic_string* eoy(std.basic_string* self, uint _Off, std.basic_string* _Right)
+        internal static unsafe std.basic_string* insert(std.basic_string* self, uint _Off, std.basic_string* _Right)
         {
-            return eoy(self, _Off, _Right, 0u, uint.MaxValue);
+            return insert(self, _Off, _Right, 0u, uint.MaxValue);
         }
 
-        internal static unsafe uint erw(std.basic_string* self)
+        internal static unsafe uint capacity(std.basic_string* self)
         {
             return (uint)(*(int*)((nint)(void*)self + 20));
         }
 
-        internal static unsafe void ery(std.allocator<std._List_nod._Node>* self, std._List_nod._Node* _Ptr)
+        internal static unsafe void destroy(std.allocator<std._List_nod._Node>* self, std._List_nod._Node* _Ptr)
         { }
 
-        internal static unsafe uint esc(std.list* self)
+        internal static unsafe uint max_size(std.list* self)
         {
             return 536870911u;
         }
 
-        internal static unsafe uint esg(std.allocator<xy>* self)
+        internal static unsafe uint max_size(std.allocator<xy>* self)
         {
             return 536870911u;
         }
 
-        internal static unsafe void esi(std.codecvt* self, std._Locinfo* _Lobj)
+        internal static unsafe void _Init(std.codecvt* self, std._Locinfo* _Lobj)
         { }
 
         internal static unsafe void esk()
@@ -1247,10 +1248,10 @@ namespace Converter
             bcx = 0;
         }
 
-        internal static unsafe void esv(std._List_nod._Node* _Ptr)
+        internal static unsafe void _Destroy(std._List_nod._Node* _Ptr)
         { }
 
-        internal static unsafe sbyte* esw(sbyte* _Ptr, sbyte* _Dummy, _Cvtvec* _Cvt)
+        internal static unsafe sbyte* _Maklocstr(sbyte* _Ptr, sbyte* _Dummy, _Cvtvec* _Cvt)
         {
             sbyte* cursor = _Ptr;
             if (*_Ptr != 0)
@@ -1262,7 +1263,7 @@ namespace Converter
             }
             // The +1 copies the terminator too, so an empty string still gets a 1-byte block.
             uint size = (uint)(int)(cursor - _Ptr + 1);
-            sbyte* copy = (sbyte*)hpj(size);
+            sbyte* copy = (sbyte*)new_array(size);
             for (uint index = 0u; index < size; index++)
             {
                 copy[index] = _Ptr[index];
@@ -1359,7 +1360,7 @@ namespace Converter
         /// (x &lt;&lt; 19) | (x &gt;&gt; 13) rotates the 32-bit value left by 19. Five rounds of
         /// subtracting that rotation mix the input bits.
         /// </summary>
-        internal static uint ffc(uint rgba)
+        internal static uint exq_make_hash(uint rgba)
         {
             rgba = rgba - ((rgba << 19) | (rgba >> 13));
             rgba = rgba - ((rgba << 19) | (rgba >> 13));
