@@ -1,8 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
-using System.Runtime.ConstrainedExecution;
-using System.Security.Permissions;
-using System.Security;
 
 namespace Converter;
 internal partial class Module1

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Drawing;
@@ -11,18 +10,18 @@ namespace Converter
         internal static unsafe bool op_Equality(std.basic_string* _Left, sbyte* _Right)
         {
             sbyte* cursor = _Right;
-            if ((int)(*_Right) != 0)
+            if (*_Right != 0)
             {
                 do
                 {
                     cursor = cursor + 1;
-                } while ((int)(*cursor) != 0);
+                } while (*cursor != 0);
             }
 
             // The length excludes the terminator, and an empty string gives 0. compare returning 0
             // makes this true.
             int length = (int)(cursor - _Right);
-            return (byte)(((int)(compare(_Left, 0u, (uint)(*(int*)((nint)(void*)_Left + 16)), _Right, (uint)length)) == 0 ? 1 : 0)) != 0;
+            return compare(_Left, 0u, (uint)(*(int*)((nint)(void*)_Left + 16)), _Right, (uint)length) == 0;
         }
 
         internal static unsafe std.allocator<sbyte>* dya(std.allocator<sbyte>* _Arg)
@@ -126,18 +125,12 @@ namespace Converter
 
         internal static unsafe int not_eof(int* _Meta)
         {
-            int value = *(int*)_Meta;
-            int result;
             // A stored -1 is reported as 0; any other value passes through unchanged.
-            if (value == -1)
+            if (*_Meta == -1)
             {
-                result = 0;
+                return 0;
             }
-            else
-            {
-                result = value;
-            }
-            return result;
+            return *_Meta;
         }
 
         internal static unsafe void _Adopt(std._Iterator_base0* self, void* _Container)
@@ -162,9 +155,8 @@ namespace Converter
         {
             if (*(int*)id == 0)
             {
-                int lockKind;
+                int lockKind = 0;
                 bool locked = false;
-                lockKind = 0;
                 RuntimeHelpers.PrepareConstrainedRegions();
                 try
                 {
@@ -215,21 +207,15 @@ namespace Converter
 
         internal static unsafe sbyte* _C_str(std.locale* locale)
         {
-            uint pointerValue;
             std._Yarn* name = (std._Yarn*)(*(int*)locale + 24);
-            pointerValue = (uint)(*(int*)name);
-            nint result;
+            sbyte* text = (sbyte*)(*(int*)name);
             // A null pointer at the start of the name block means the text is stored inline 4
             // bytes further on.
-            if (pointerValue != 0u)
+            if (text != null)
             {
-                result = (int)pointerValue;
+                return text;
             }
-            else
-            {
-                result = (nint)(void*)name + 4;
-            }
-            return (sbyte*)result;
+            return (sbyte*)((nint)(void*)name + 4);
         }
 
         internal static unsafe std.error_code* error_code(std.error_code* code, int _Val, std.error_category* _Cat)
@@ -241,9 +227,8 @@ namespace Converter
 
         internal static unsafe std.error_code* make_error_code(std.error_code* code, std.io_errc.io_errc _Errno)
         {
-            std.error_category* category = iostream_category();
             *(int*)code = (int)_Errno;
-            *(int*)((nint)(void*)code + 4) = (int)category;
+            *(int*)((nint)(void*)code + 4) = (int)iostream_category();
             return code;
         }
 
@@ -266,24 +251,15 @@ namespace Converter
         [return: MarshalAs(UnmanagedType.U1)]
         internal static unsafe bool good(std.ios_base* ios)
         {
-            return (byte)(((int)(*(int*)((nint)(void*)ios + 12)) == 0 ? 1 : 0)) != 0;
+            return *(int*)((nint)(void*)ios + 12) == 0;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         internal static unsafe bool fail(std.ios_base* ios)
         {
-            int failed;
             // Mask 6 covers the 2 and 4 bits, so a state of 1 on its own does not make this return
             // true.
-            if ((*(int*)((nint)(void*)ios + 12) & 6) == 0)
-            {
-                failed = 0;
-            }
-            else
-            {
-                failed = 1;
-            }
-            return (byte)(failed) != 0;
+            return (*(int*)((nint)(void*)ios + 12) & 6) != 0;
         }
 
         internal static unsafe int flags(std.ios_base* ios)
@@ -352,40 +328,22 @@ namespace Converter
             {
                 return false;
             }
-            *_Byte = (sbyte)(ch);
+            *_Byte = (sbyte)ch;
             return true;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         internal static unsafe bool _Fputc(sbyte _Byte, _iobuf* _File)
         {
-            int written;
-            if (fputc(_Byte, _File) == -1)
-            {
-                written = 0;
-            }
-            else
-            {
-                written = 1;
-            }
-            return (byte)(written) != 0;
+            return fputc(_Byte, _File) != -1;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         internal static unsafe bool _Ungetc(sbyte* _Byte, _iobuf* _File)
         {
-            int pushedBack;
             // The cast to byte turns a char such as -1 into 255, so it is not passed as EOF, which
             // ungetc would refuse.
-            if (ungetc((byte)(*_Byte), _File) == -1)
-            {
-                pushedBack = 0;
-            }
-            else
-            {
-                pushedBack = 1;
-            }
-            return (byte)(pushedBack) != 0;
+            return ungetc((byte)*_Byte, _File) != -1;
         }
 
         internal static unsafe xy* xy(xy* point, int x, int y)
@@ -414,9 +372,8 @@ namespace Converter
         /// </summary>
         internal static unsafe int squaredDistanceRGB(colour* a, colour* b)
         {
-            int dg;
             int db = *(int*)((nint)(void*)a + 8) - *(int*)((nint)(void*)b + 8);
-            dg = *(int*)((nint)(void*)a + 4) - *(int*)((nint)(void*)b + 4);
+            int dg = *(int*)((nint)(void*)a + 4) - *(int*)((nint)(void*)b + 4);
             int dr = *(int*)a - *(int*)b;
             return dr * dr + dg * dg + db * db;
         }
@@ -427,9 +384,9 @@ namespace Converter
         /// </summary>
         internal static unsafe colour* colMulti(colour* result, colour* col, float factor)
         {
-            *(int*)result = (int)((double)(float)(*(int*)col) * (double)factor);
-            *(int*)((nint)(void*)result + 4) = (int)((double)(float)(*(int*)((nint)(void*)col + 4)) * (double)factor);
-            *(int*)((nint)(void*)result + 8) = (int)((double)(float)(*(int*)((nint)(void*)col + 8)) * (double)factor);
+            *(int*)result = (int)((double)(float)(*(int*)col) * factor);
+            *(int*)((nint)(void*)result + 4) = (int)((double)(float)(*(int*)((nint)(void*)col + 4)) * factor);
+            *(int*)((nint)(void*)result + 8) = (int)((double)(float)(*(int*)((nint)(void*)col + 8)) * factor);
             return result;
         }
 
@@ -470,14 +427,8 @@ namespace Converter
             int* buffer;
             uint count;
             int stride;
-            Color blue;
-            Color green;
-            Color red;
-            Size size;
-            Size imageSize = image.Size;
-            width = imageSize.Width;
-            size = image.Size;
-            height = size.Height;
+            width = image.Size.Width;
+            height = image.Size.Height;
             count = (uint)(height * width * 3);
             uint byteCount;
             // 1073741823 is the largest count whose times-4 still fits in a uint. Above it the
@@ -511,12 +462,9 @@ namespace Converter
                         {
                             // GetPixel is called once per channel, so each pixel is read three
                             // times.
-                            red = image.GetPixel(column, row);
-                            *(int*)((nint)pixel - 8) = red.R;
-                            green = image.GetPixel(column, row);
-                            *(int*)((nint)pixel - 4) = green.G;
-                            blue = image.GetPixel(column, row);
-                            *pixel = blue.B;
+                            *(int*)((nint)pixel - 8) = image.GetPixel(column, row).R;
+                            *(int*)((nint)pixel - 4) = image.GetPixel(column, row).G;
+                            *pixel = image.GetPixel(column, row).B;
                             column = column + 1;
                             pixel = pixel + 3;
                         } while (column < width);
@@ -542,14 +490,8 @@ namespace Converter
             int height;
             byte* buffer;
             int stride;
-            Color blue;
-            Color green;
-            Color red;
-            Size size;
-            Size imageSize = image.Size;
-            width = imageSize.Width;
-            size = image.Size;
-            height = size.Height;
+            width = image.Size.Width;
+            height = image.Size.Height;
             buffer = (byte*)new_array((uint)(height * width * 3));
             row = 0;
             if (0 < height)
@@ -566,12 +508,9 @@ namespace Converter
                         pixel = rowStart;
                         do
                         {
-                            red = image.GetPixel(column, row);
-                            *(byte*)((nint)pixel - 2) = red.R;
-                            green = image.GetPixel(column, row);
-                            *(byte*)((nint)pixel - 1) = green.G;
-                            blue = image.GetPixel(column, row);
-                            *pixel = blue.B;
+                            *(byte*)((nint)pixel - 2) = image.GetPixel(column, row).R;
+                            *(byte*)((nint)pixel - 1) = image.GetPixel(column, row).G;
+                            *pixel = image.GetPixel(column, row).B;
                             column = column + 1;
                             pixel = pixel + 3;
                         } while (column < width);
@@ -874,17 +813,8 @@ namespace Converter
         internal static unsafe int do_length(std.codecvt* self, int* _State, sbyte* _First1, sbyte* _Last1, uint _Count)
         {
             // Returns the smaller of _Count and the bytes between _First1 and _Last1.
-            int available = (int)(_Last1 - _First1);
-            uint count;
-            if (_Count < (uint)available)
-            {
-                count = _Count;
-            }
-            else
-            {
-                count = (uint)available;
-            }
-            return (int)count;
+            uint available = (uint)(_Last1 - _First1);
+            return (int)(_Count < available ? _Count : available);
         }
 
         internal static unsafe xy* op_MemberSelection(std._List_iterator* self)
@@ -949,7 +879,7 @@ namespace Converter
 
         internal static unsafe void deallocate(std.allocator<std._List_nod._Node>* self, std._List_nod._Node* _Ptr, uint _Count)
         {
-            delete((void*)_Ptr);
+            delete(_Ptr);
         }
 
         internal static unsafe std._String_iterator* _String_iterator(std._String_iterator* self, sbyte* _Parg, std._Container_base0* _Pstring)
@@ -1262,7 +1192,7 @@ namespace Converter
                 } while (*cursor != 0);
             }
             // The +1 copies the terminator too, so an empty string still gets a 1-byte block.
-            uint size = (uint)(int)(cursor - _Ptr + 1);
+            uint size = (uint)(cursor - _Ptr + 1);
             sbyte* copy = (sbyte*)new_array(size);
             for (uint index = 0u; index < size; index++)
             {
@@ -1347,13 +1277,13 @@ namespace Converter
                         // The next pointer is read before the entry is freed. The chain ends at a
                         // null next.
                         next = *(_exq_histogram**)((nint)(void*)entry + 96);
-                        free((void*)entry);
+                        free(entry);
                         entry = next;
                     } while (next != null);
                 }
                 bucket = bucket + 1;
             } while (bucket < 65536);
-            free((void*)pExq);
+            free(pExq);
         }
 
         /// <summary>
