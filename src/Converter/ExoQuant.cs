@@ -16,17 +16,17 @@ internal partial class Module1
         byte mask = (byte)(65280 >> *(int*)(data + 286724));
         for (int n = nPixels; n > 0; n--)
         {
-            byte alpha = *pData;
-            byte blue = *(pData + 1);
-            byte green = *(pData + 2);
-            byte red = *(pData + 3);
+            byte red = *pData;
+            byte green = *(pData + 1);
+            byte blue = *(pData + 2);
+            byte alpha = *(pData + 3);
             pData = pData + 4;
             // Packs the bytes as byte3<<24 | byte2<<16 | byte1<<8 | byte0, the same packing
             // exq_find_histogram uses.
-            uint hashKey = exq_make_hash(((uint)((red << 8 | green) << 8 | blue) << 8 | alpha));
+            uint hashKey = exq_make_hash((uint)((alpha << 8 | blue) << 8 | green) << 8 | red);
             byte** bucket = (byte**)pExq + hashKey;
             byte* histogram = *bucket;
-            while (histogram != null && !(histogram[32] == alpha && histogram[33] == blue && histogram[34] == green && histogram[35] == red))
+            while (histogram != null && !(histogram[32] == red && histogram[33] == green && histogram[34] == blue && histogram[35] == alpha))
             {
                 histogram = *(byte**)(histogram + 96);
             }
@@ -38,19 +38,19 @@ internal partial class Module1
             histogram = (byte*)malloc(104);
             *(byte**)(histogram + 96) = *bucket;
             *bucket = histogram;
-            histogram[32] = alpha;
-            histogram[33] = blue;
-            histogram[34] = green;
-            histogram[35] = red;
+            histogram[32] = red;
+            histogram[33] = green;
+            histogram[34] = blue;
+            histogram[35] = alpha;
             // The first three channels are masked and scaled by 1, 1.2 and 0.8, and
             // exq_get_palette divides these factors back out. The fourth channel is never masked.
-            double r = (byte)(alpha & mask) / 255.0;
+            double r = (byte)(red & mask) / 255.0;
             *(double*)histogram = r;
-            double g = (byte)(blue & mask) / 255.0 * 1.2000000476837158;
+            double g = (byte)(green & mask) / 255.0 * 1.2000000476837158;
             *(double*)(histogram + 8) = g;
-            double b = (byte)(green & mask) / 255.0 * 0.800000011920929;
+            double b = (byte)(blue & mask) / 255.0 * 0.800000011920929;
             *(double*)(histogram + 16) = b;
-            double a = red / 255.0;
+            double a = alpha / 255.0;
             *(double*)(histogram + 24) = a;
             // With this flag set, the first three channels are multiplied by the fourth, so a
             // pixel whose fourth byte is 0 adds 0 to them.
@@ -104,58 +104,58 @@ internal partial class Module1
         {
             byte** rootHists = (byte**)(data + 262228);
             *rootHists = null;
-            for (int m = 0; m < 65536; m++)
+            for (int bucket = 0; bucket < 65536; bucket++)
             {
-                for (byte* histogram3 = hists[m]; histogram3 != null; histogram3 = *(byte**)(histogram3 + 96))
+                for (byte* histogram = hists[bucket]; histogram != null; histogram = *(byte**)(histogram + 96))
                 {
-                    *(byte**)(histogram3 + 92) = *rootHists;
-                    *rootHists = histogram3;
+                    *(byte**)(histogram + 92) = *rootHists;
+                    *rootHists = histogram;
                 }
             }
             exq_sum_node((_exq_node*)(data + 262144));
             *(int*)(data + 286720) = 1;
         }
-        for (int num3 = *(int*)(data + 286720); num3 < nColors; num3++)
+        for (int n = *(int*)(data + 286720); n < nColors; n++)
         {
-            byte** pNext = (byte**)(data + num3 * 96 + 262228);
-            double num4 = 0.0;
-            int num5 = 0;
+            byte** pNext = (byte**)(data + n * 96 + 262228);
+            double bestGain = 0.0;
+            int best = 0;
             // Picks the node with the largest value at +64. Because of >=, a tie goes to the later
             // index.
-            for (int k = 0; k < num3; k++)
+            for (int k = 0; k < n; k++)
             {
                 double value = *(double*)(data + k * 96 + 262208);
-                if (value >= num4)
+                if (value >= bestGain)
                 {
-                    num4 = value;
-                    num5 = k;
+                    bestGain = value;
+                    best = k;
                 }
             }
-            byte* ptr2 = data + num5 * 96;
-            byte* histogram1 = *(byte**)(ptr2 + 262228);
-            byte* split = *(byte**)(ptr2 + 262232);
-            *(byte**)(ptr2 + 262228) = null;
+            byte* node = data + best * 96;
+            byte* histogram = *(byte**)(node + 262228);
+            byte* split = *(byte**)(node + 262232);
+            *(byte**)(node + 262228) = null;
             *pNext = null;
             // Entries before the node's split pointer move to the new node and the rest go back to
             // the split node. Both lists come out reversed, and the sums are then recomputed.
-            while (histogram1 != null && histogram1 != split)
+            while (histogram != null && histogram != split)
             {
-                byte* histogram2 = *(byte**)(histogram1 + 92);
-                *(byte**)(histogram1 + 92) = *pNext;
-                *pNext = histogram1;
-                histogram1 = histogram2;
+                byte* next = *(byte**)(histogram + 92);
+                *(byte**)(histogram + 92) = *pNext;
+                *pNext = histogram;
+                histogram = next;
             }
-            while (histogram1 != null)
+            while (histogram != null)
             {
-                byte* histogram4 = *(byte**)(histogram1 + 92);
-                *(byte**)(histogram1 + 92) = *(byte**)(ptr2 + 262228);
-                *(byte**)(ptr2 + 262228) = histogram1;
-                histogram1 = histogram4;
+                byte* next = *(byte**)(histogram + 92);
+                *(byte**)(histogram + 92) = *(byte**)(node + 262228);
+                *(byte**)(node + 262228) = histogram;
+                histogram = next;
             }
-            exq_sum_node((_exq_node*)(ptr2 + 262144));
+            exq_sum_node((_exq_node*)(node + 262144));
             // pNext lies at +84 within its node, so this is the new node's start.
             exq_sum_node((_exq_node*)((byte*)pNext - 84));
-            *(int*)(data + 286720) = num3 + 1;
+            *(int*)(data + 286720) = n + 1;
             // The high-quality mode runs one refinement pass after every split.
             if (hq != 0)
             {
@@ -173,15 +173,15 @@ internal partial class Module1
     {
         byte* data = (byte*)pExq;
         int numColors = *(int*)(data + 286720);
-        double num = 0.0;
+        double err = 0.0;
         int count = 0;
         for (int k = 0; k < numColors; k++)
         {
             byte* node = data + 262144 + k * 96;
-            num = num + *(double*)(node + 72);
+            err = err + *(double*)(node + 72);
             count = count + *(int*)(node + 80);
         }
-        return Math.Sqrt(num / (double)count) * 256.0;
+        return Math.Sqrt(err / count) * 256.0;
     }
 
     /// <summary>
@@ -192,23 +192,23 @@ internal partial class Module1
     {
         byte* data = (byte*)pExq;
         byte mask = (byte)(65280 >> *(int*)(data + 286724));
-        int m = *(int*)(data + 286720);
-        if (nColors > m)
+        int numColors = *(int*)(data + 286720);
+        if (nColors > numColors)
         {
-            nColors = m;
+            nColors = numColors;
         }
         if (*(int*)(data + 286728) == 0)
         {
             exq_optimize_palette(pExq, 4);
         }
-        byte* ptr2 = pPal;
-        byte* ptr3 = data + 262176;
-        for (int n2 = 0; n2 < nColors; n2++)
+        byte* entry = pPal;
+        byte* mean = data + 262176;
+        for (int k = 0; k < nColors; k++)
         {
-            double r = *(double*)ptr3;
-            double g = *(double*)(ptr3 + 8);
-            double b = *(double*)(ptr3 + 16);
-            double a = *(double*)(ptr3 + 24);
+            double r = *(double*)mean;
+            double g = *(double*)(mean + 8);
+            double b = *(double*)(mean + 16);
+            double a = *(double*)(mean + 24);
             // Undoes the premultiplication. An entry whose weight is 0 stays as stored.
             if (*(int*)(data + 286732) == 1 && a != 0.0)
             {
@@ -217,19 +217,19 @@ internal partial class Module1
                 b = b / a;
             }
             // Scaling by 255.9 and truncating maps 1.0 to 255.
-            ptr2[0] = (byte)((uint)(r * 255.89999389648438) & 255u);
-            ptr2[1] = (byte)((uint)(g / 1.2000000476837158 * 255.89999389648438) & 255u);
-            ptr2[2] = (byte)((uint)(b / 0.800000011920929 * 255.89999389648438) & 255u);
-            ptr2[3] = (byte)((uint)(a * 255.89999389648438) & 255u);
+            entry[0] = (byte)((uint)(r * 255.89999389648438) & 255u);
+            entry[1] = (byte)((uint)(g / 1.2000000476837158 * 255.89999389648438) & 255u);
+            entry[2] = (byte)((uint)(b / 0.800000011920929 * 255.89999389648438) & 255u);
+            entry[3] = (byte)((uint)(a * 255.89999389648438) & 255u);
             // half is half a bucket width, so adding it before masking rounds to the nearest kept
             // value: with 5 bits kept, half is 4 and 13 becomes 16. The sum is capped at 255, so
             // 252 becomes 248, the highest kept value, not 0. The fourth byte is not rounded.
             int half = (1 << (8 - *(int*)(data + 286724))) / 2;
-            ptr2[0] = (byte)(Math.Min(half + ptr2[0], 255) & mask);
-            ptr2[1] = (byte)(Math.Min(half + ptr2[1], 255) & mask);
-            ptr2[2] = (byte)(Math.Min(half + ptr2[2], 255) & mask);
-            ptr2 = ptr2 + 4;
-            ptr3 = ptr3 + 96;
+            entry[0] = (byte)(Math.Min(half + entry[0], 255) & mask);
+            entry[1] = (byte)(Math.Min(half + entry[1], 255) & mask);
+            entry[2] = (byte)(Math.Min(half + entry[2], 255) & mask);
+            entry = entry + 4;
+            mean = mean + 96;
         }
     }
 
@@ -241,15 +241,15 @@ internal partial class Module1
     {
         byte* data = (byte*)pExq;
         *(int*)(data + 286720) = nColors;
-        byte* ptr = data + 262176;
-        for (int net = nColors; net > 0; net--)
+        byte* mean = data + 262176;
+        for (int n = nColors; n > 0; n--)
         {
-            *(double*)ptr = *pPal / 255.89999389648438;
-            *(double*)(ptr + 8) = *(pPal + 1) * 1.2000000476837158 / 255.89999389648438;
-            *(double*)(ptr + 16) = *(pPal + 2) * 0.800000011920929 / 255.89999389648438;
-            *(double*)(ptr + 24) = *(pPal + 3) / 255.89999389648438;
+            *(double*)mean = *pPal / 255.89999389648438;
+            *(double*)(mean + 8) = *(pPal + 1) * 1.2000000476837158 / 255.89999389648438;
+            *(double*)(mean + 16) = *(pPal + 2) * 0.800000011920929 / 255.89999389648438;
+            *(double*)(mean + 24) = *(pPal + 3) / 255.89999389648438;
             pPal = pPal + 4;
-            ptr = ptr + 96;
+            mean = mean + 96;
         }
         *(int*)(data + 286728) = 1;
     }
@@ -263,25 +263,25 @@ internal partial class Module1
         byte* data = (byte*)pExq;
         byte** hists = (byte**)pExq;
         *(int*)(data + 286728) = 1;
-        for (int num7 = iter; num7 > 0; num7--)
+        for (int pass = iter; pass > 0; pass--)
         {
-            for (int num = 0; num < *(int*)(data + 286720); num++)
+            for (int k = 0; k < *(int*)(data + 286720); k++)
             {
-                *(byte**)(data + num * 96 + 262228) = null;
+                *(byte**)(data + k * 96 + 262228) = null;
             }
-            for (int num2 = 0; num2 < 65536; num2++)
+            for (int bucket = 0; bucket < 65536; bucket++)
             {
-                for (byte* histogram = hists[num2]; histogram != null; histogram = *(byte**)(histogram + 96))
+                for (byte* histogram = hists[bucket]; histogram != null; histogram = *(byte**)(histogram + 96))
                 {
-                    int num3 = exq_find_nearest_color(pExq, (_exq_color*)histogram);
-                    byte** ptr2 = (byte**)(data + num3 * 96 + 262228);
-                    *(byte**)(histogram + 92) = *ptr2;
-                    *ptr2 = histogram;
+                    int nearest = exq_find_nearest_color(pExq, (_exq_color*)histogram);
+                    byte** head = (byte**)(data + nearest * 96 + 262228);
+                    *(byte**)(histogram + 92) = *head;
+                    *head = histogram;
                 }
             }
-            for (int num4 = 0; num4 < *(int*)(data + 286720); num4++)
+            for (int k = 0; k < *(int*)(data + 286720); k++)
             {
-                exq_sum_node((_exq_node*)(data + num4 * 96 + 262144));
+                exq_sum_node((_exq_node*)(data + k * 96 + 262144));
             }
         }
     }
@@ -302,19 +302,19 @@ internal partial class Module1
     /// </summary>
     internal static unsafe _exq_histogram* exq_find_histogram(_exq_data* pExq, byte* pCol)
     {
-        int num = *pCol;
-        int num2 = *(pCol + 1);
-        int num3 = *(pCol + 2);
-        int num4 = *(pCol + 3);
+        int red = *pCol;
+        int green = *(pCol + 1);
+        int blue = *(pCol + 2);
+        int alpha = *(pCol + 3);
 
-        uint dw = (uint)(((num4 << 8 | num3) << 8 | num2) << 8 | num);
+        uint dw = (uint)(((alpha << 8 | blue) << 8 | green) << 8 | red);
         uint dw2 = dw - (dw << 19 | dw >> 13);
         uint dw3 = dw2 - (dw2 << 19 | dw2 >> 13);
         uint dw4 = dw3 - (dw3 << 19 | dw3 >> 13);
         uint dw5 = dw4 - (dw4 << 19 | dw4 >> 13);
 
         byte* histogram = ((byte**)pExq)[(dw5 - (dw5 >> 13 | dw5 << 19)) & 65535u];
-        while (histogram != null && (histogram[32] != num || histogram[33] != num2 || histogram[34] != num3 || histogram[35] != num4))
+        while (histogram != null && (histogram[32] != red || histogram[33] != green || histogram[34] != blue || histogram[35] != alpha))
         {
             histogram = *(byte**)(histogram + 96);
         }
