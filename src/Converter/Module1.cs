@@ -361,7 +361,7 @@ namespace Converter
             return col;
         }
 
-        internal static void elk()
+        internal static void initNUMOFCOLOURS()
         {
             NUMOFCOLOURS = 30;
         }

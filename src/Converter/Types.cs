@@ -52,7 +52,7 @@ namespace Converter
             ejh();
             ejj();
             ejk();
-            elk();
+            initNUMOFCOLOURS();
             esk();
             esl();
             esm();
